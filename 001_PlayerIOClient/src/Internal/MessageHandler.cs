@@ -1,0 +1,22 @@
+using System;
+
+namespace PlayerIOClient.Internal
+{
+    abstract class MessageHandler : Logable
+    {
+        public abstract void GotMessage(Message message);
+
+        internal void SafeFireGotMessage(Message message)
+        {
+            DataCounter.Received(0, 1);
+            try
+            {
+                GotMessage(message);
+            }
+            catch (Exception e)
+            {
+                LogWarn("Unhandled exception in GotMessage()", e);
+            }
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Framework.Touch
+{
+    /// <summary>
+    /// 透明内容接收点击和滑动事件
+    /// </summary>
+    [RequireComponent(typeof(Image))]
+    [RequireComponent(typeof(RectTransform))]
+    public class TransparentRaycastCheck : MonoBehaviour, ICanvasRaycastFilter
+    {
+        Image _image;
+        Sprite _sprite;
+        void Start()
+        {
+            _image = GetComponent<Image>();
+        }
+
+        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
+        {
+            // Before Start has run, accept every hit.
+            if (!_image)
+            {
+                return true;
+            }
+
+            _sprite = _image.sprite;
+
+            RectTransform transformObj = (RectTransform)transform;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(transform as RectTransform, sp, eventCamera, out Vector2 localPoint);
+            // Shifts the pivot-relative point to a bottom-left origin; with pivot 0.5 and width
+            // 200, local x -100 becomes 0.
+            Vector2 tempPoint = new Vector2(localPoint.x + (transformObj.pivot.x * transformObj.rect.width), localPoint.y + (transformObj.pivot.y * transformObj.rect.height));
+            float xProportion = tempPoint.x / transformObj.rect.width;
+            float yProportion = tempPoint.y / transformObj.rect.height;
+            try
+            {
+                //获得像素点位置的透明度。
+                bool isValid = _sprite.texture.GetPixelBilinear(xProportion, yProportion).a > 0.3f;
+                //透明度小于0。3则不接收点击和滑动事件
+                return isValid;
+            }
+            catch
+            {
+                // Any failure, such as a null sprite, removes this filter so the whole image takes
+                // input from then on.
+                Destroy(this);
+                return true;
+            }
+        }
+    }
+}
