@@ -23,12 +23,12 @@ namespace PlayerIOClient
         /// <summary>
         /// Returns the development server endpoint. Null if no development server is set.
         /// </summary>
-        public ServerEndpoint DevelopmentServer { get { return developmentServer; } }
+        public ServerEndpoint DevelopmentServer { get { return developmentServer; } set { developmentServer = value; } }
 
         /// <summary>
         /// Delegate that can be used to override default endpoint when joining a room.
         /// </summary>
-        public GameServerEndpointFilterDelegate GameServerEndpointFilter { get { return gameServerEndpointFilter; } }
+        public GameServerEndpointFilterDelegate GameServerEndpointFilter { get { return gameServerEndpointFilter; } set { gameServerEndpointFilter = value; } }
 
         /// <summary>
         /// Return a list of available rooms of a specified type.
@@ -107,9 +107,9 @@ namespace PlayerIOClient
         /// </summary>
         public string Id { get; private set; }
 
-        private string RoomType { set { roomType = value; } }
+        public string RoomType { get { return roomType; } private set { roomType = value; } }
 
-        private int OnlineUsers { set { onlineUsers = value; } }
+        public int OnlineUsers { get { return onlineUsers; } private set { onlineUsers = value; } }
 
         /// <summary>
         /// An optional dictionary of data about the room.

@@ -2073,7 +2073,7 @@ where E : Exception;
 		/// <param name="playerInsightSegments">optional list of segments that the current player matches</param>
 		public void Authenticate(string gameId, string connectionId, Dictionary<string, string> authenticationArguments, List<string> playerInsightSegments, string clientAPI, Dictionary<string, string> clientInfo, List<string> playCodes, Callback<ApiChannel.AuthenticateOutput> onSuccess, Callback<PlayerIOError> onError)
 		{
-			this.Call<ApiChannel.AuthenticateArgs, ApiChannel.AuthenticateOutput, PlayerIOError>(13, new ApiChannel.AuthenticateArgs() { GameId = gameId, ConnectionId = connectionId, AuthenticationArguments = identifier70.Convert(authenticationArguments), PlayerInsightSegments = playerInsightSegments, ClientAPI = clientAPI, ClientInfo = identifier70.Convert(clientInfo), PlayCodes = playCodes }, onSuccess != null ? delegate(ApiChannel.AuthenticateOutput returnValue) { onSuccess(returnValue); } : null, onError);			}
+			this.Call<ApiChannel.AuthenticateArgs, ApiChannel.AuthenticateOutput, PlayerIOError>(13, new ApiChannel.AuthenticateArgs() { GameId = gameId, ConnectionId = connectionId, AuthenticationArguments = ConvertUtil.Convert(authenticationArguments), PlayerInsightSegments = playerInsightSegments, ClientAPI = clientAPI, ClientInfo = ConvertUtil.Convert(clientInfo), PlayCodes = playCodes }, onSuccess != null ? (Callback<ApiChannel.AuthenticateOutput>)delegate(ApiChannel.AuthenticateOutput returnValue) { onSuccess(returnValue); } : null, onError);			}
 		
 		/// <summary>
 		/// Creates a new room with the specified roomId, roomType and roomData.
@@ -2087,7 +2087,7 @@ where E : Exception;
 		/// <param name="serverDomainNameNeeded">Tells if multiplayer server domain name is needed along the rest of the information.</param>
 		public void CreateJoinRoom(string roomId, string roomType, bool visible, Dictionary<string, string> roomData, Dictionary<string, string> joinData, bool isDevRoom, bool serverDomainNameNeeded, Callback<ApiChannel.CreateJoinRoomOutput> onSuccess, Callback<PlayerIOError> onError)
 		{
-			this.Call<ApiChannel.CreateJoinRoomArgs, ApiChannel.CreateJoinRoomOutput, PlayerIOError>(27, new ApiChannel.CreateJoinRoomArgs() { RoomId = roomId, RoomType = roomType, Visible = visible, RoomData = identifier70.Convert(roomData), JoinData = identifier70.Convert(joinData), IsDevRoom = isDevRoom, ServerDomainNameNeeded = serverDomainNameNeeded }, onSuccess != null ? delegate(ApiChannel.CreateJoinRoomOutput returnValue) { onSuccess(returnValue); } : null, onError);			}
+			this.Call<ApiChannel.CreateJoinRoomArgs, ApiChannel.CreateJoinRoomOutput, PlayerIOError>(27, new ApiChannel.CreateJoinRoomArgs() { RoomId = roomId, RoomType = roomType, Visible = visible, RoomData = ConvertUtil.Convert(roomData), JoinData = ConvertUtil.Convert(joinData), IsDevRoom = isDevRoom, ServerDomainNameNeeded = serverDomainNameNeeded }, onSuccess != null ? (Callback<ApiChannel.CreateJoinRoomOutput>)delegate(ApiChannel.CreateJoinRoomOutput returnValue) { onSuccess(returnValue); } : null, onError);			}
 		
 		/// <summary>
 		/// Lists all rooms of the specified roomType which matches the searchCriteria.
@@ -2099,7 +2099,7 @@ where E : Exception;
 		/// <param name="onlyDevRooms">Limit listing only to dev rooms. This should be set to false unless you're using the hosting api.</param>
 		public void ListRooms(string roomType, Dictionary<string, string> searchCriteria, int resultLimit, int resultOffset, bool onlyDevRooms, Callback<RoomInfo[]> onSuccess, Callback<PlayerIOError> onError)
 		{
-			this.Call<ApiChannel.ListRoomsArgs, ApiChannel.ListRoomsOutput, PlayerIOError>(30, new ApiChannel.ListRoomsArgs() { RoomType = roomType, SearchCriteria = identifier70.Convert(searchCriteria), ResultLimit = resultLimit, ResultOffset = resultOffset, OnlyDevRooms = onlyDevRooms }, onSuccess != null ? delegate(ApiChannel.ListRoomsOutput returnValue) { onSuccess(identifier70.Convert(returnValue.Rooms)); } : null, onError);			}
+			this.Call<ApiChannel.ListRoomsArgs, ApiChannel.ListRoomsOutput, PlayerIOError>(30, new ApiChannel.ListRoomsArgs() { RoomType = roomType, SearchCriteria = ConvertUtil.Convert(searchCriteria), ResultLimit = resultLimit, ResultOffset = resultOffset, OnlyDevRooms = onlyDevRooms }, onSuccess != null ? (Callback<ApiChannel.ListRoomsOutput>)delegate(ApiChannel.ListRoomsOutput returnValue) { onSuccess(ConvertUtil.Convert(returnValue.Rooms)); } : null, onError);			}
 		
 		/// <summary>
 		/// Writes an error message to the servers error log
@@ -2111,7 +2111,7 @@ where E : Exception;
 		/// <param name="extraData">Additional error data such as client state at the time of error</param>
 		public void WriteError(string source, string error, string details, string stacktrace, Dictionary<string, string> extraData)
 		{
-			this.Call<ApiChannel.WriteErrorArgs, ApiChannel.WriteErrorOutput, PlayerIOError>(50, new ApiChannel.WriteErrorArgs() { Source = source, Error = error, Details = details, Stacktrace = stacktrace, ExtraData = identifier70.Convert(extraData) });
+			this.Call<ApiChannel.WriteErrorArgs, ApiChannel.WriteErrorOutput, PlayerIOError>(50, new ApiChannel.WriteErrorArgs() { Source = source, Error = error, Details = details, Stacktrace = stacktrace, ExtraData = ConvertUtil.Convert(extraData) }, null, null);
 		}
 
 		/// <summary>
@@ -2119,7 +2119,7 @@ where E : Exception;
 		/// </summary>
 		public void SimpleUserGetSecureLoginInfo(Callback<ApiChannel.SecureLoginInfoOutput> onSuccess, Callback<PlayerIOError> onError)
 		{
-			this.Call<ApiChannel.SecureLoginInfoArgs, ApiChannel.SecureLoginInfoOutput, PlayerIOError>(424, new ApiChannel.SecureLoginInfoArgs() { }, onSuccess != null ? delegate(ApiChannel.SecureLoginInfoOutput returnValue) { onSuccess(returnValue); } : null, onError);			}
+			this.Call<ApiChannel.SecureLoginInfoArgs, ApiChannel.SecureLoginInfoOutput, PlayerIOError>(424, new ApiChannel.SecureLoginInfoArgs() { }, onSuccess != null ? (Callback<ApiChannel.SecureLoginInfoOutput>)delegate(ApiChannel.SecureLoginInfoOutput returnValue) { onSuccess(returnValue); } : null, onError);			}
 		
 				
 		public static E GetError<E>(Stream errorStream) where E : System.Exception
@@ -2192,7 +2192,7 @@ where E : Exception;
 
 			public override void Call<A, O, E>(int method, A args, Callback<O> success, Callback<E> error)
 			{
-				identifier1078.Enqueue(call<A, O, E>(method, args, success, error));
+				__PlayerIO_WWW_UnityMessageQueue__.Enqueue(call<A, O, E>(method, args, success, error));
 			}
 			
 			System.Collections.IEnumerator call<A, O, E>(int method, A args, Callback<O> success, Callback<E> error)

@@ -35,11 +35,11 @@ namespace PlayerIOClient.Internal
 
 	internal class PublishingNetworkHelper : PublishingNetwork
 	{
-		internal static void ShowDialog(string dialog, Dictionary<string, string> arguments, PlayerIOConnection channel, Callback<Dictionary<string, string>> callback)
+		internal static void ShowDialog(string dialog, Dictionary<string, string> arguments, ApiChannel channel, Callback<Dictionary<string, string>> callback)
 		{
 			// The callback is wrapped so a null callback is skipped instead of throwing when the
 			// dialog finishes.
-			NativeDialog.ShowDialog(dialog, arguments, channel.token, delegate(Dictionary<string, string> result) { if(callback != null) callback(result); });
+			__PlayerIO_Util__.ShowDialog(dialog, arguments, channel.PlayerToken, delegate(Dictionary<string, string> result) { if(callback != null) callback(result); });
 		}
 	}
 
@@ -58,33 +58,33 @@ namespace PlayerIOClient.Internal
 
 	internal class ConvertUtil
 	{
-		public static List<PlayerIOConnection.DictionaryEntry> Convert(Dictionary<string, string> dict)
+		public static List<ApiChannel.KeyValue> Convert(Dictionary<string, string> dict)
 		{
-			List<PlayerIOConnection.DictionaryEntry> list = new List<PlayerIOConnection.DictionaryEntry>();
+			List<ApiChannel.KeyValue> list = new List<ApiChannel.KeyValue>();
 
 			// A null dictionary yields an empty list, never null.
 			if (dict != null)
 			{
 				foreach (KeyValuePair<string, string> kv in dict)
 				{
-					list.Add(new PlayerIOConnection.DictionaryEntry() { key = kv.Key, value = kv.Value });
+					list.Add(new ApiChannel.KeyValue() { Key = kv.Key, Value = kv.Value });
 				}
 			}
 			
 			return list;
 		}
 
-		public static Dictionary<string, string> Convert(List<PlayerIOConnection.DictionaryEntry> kvs)
+		public static Dictionary<string, string> Convert(List<ApiChannel.KeyValue> kvs)
 		{
 			Dictionary<string, string> dict = new Dictionary<string, string>();
 			
 			if (kvs != null)
 			{
-				foreach (PlayerIOConnection.DictionaryEntry kv in kvs)
+				foreach (ApiChannel.KeyValue kv in kvs)
 				{
 					// Duplicate keys do not throw: a later entry overwrites an earlier one, so
 					// [("a","1"),("a","2")] yields {"a":"2"}.
-					dict[kv.key] = kv.value;
+					dict[kv.Key] = kv.Value;
 				}
 			}
 			
@@ -92,13 +92,13 @@ namespace PlayerIOClient.Internal
 			return dict;
 		}
 
-		internal static RoomInfo[] Convert(List<PlayerIOConnection.RoomInfoValue> roomInfo)
+		internal static RoomInfo[] Convert(List<ApiChannel.RoomInfoData> roomInfo)
 		{
 			// A null room list gives an empty array, and each room's data list is converted with
 			// the same null-to-empty rule.
 			if (roomInfo != null)
 			{
-				return Util.ConvertToArray<PlayerIOConnection.RoomInfoValue, RoomInfo>(roomInfo, delegate(PlayerIOConnection.RoomInfoValue r) { return new RoomInfo(r.id, r.roomType, r.onlineUsers, ConvertUtil.Convert(r.data)); });
+				return Util.ConvertToArray<ApiChannel.RoomInfoData, RoomInfo>(roomInfo, delegate(ApiChannel.RoomInfoData r) { return new RoomInfo(r.Id, r.RoomType, r.OnlineUsers, ConvertUtil.Convert(r.RoomData)); });
 			}
 
 			return new RoomInfo[0];

@@ -6,6 +6,8 @@ namespace PlayerIOClient.Internal
     {
         public abstract void GotMessage(Message message);
 
+        public abstract void ReceivedBytes(byte[] buffer, int start, int count);
+
         internal void SafeFireGotMessage(Message message)
         {
             DataCounter.Received(0, 1);

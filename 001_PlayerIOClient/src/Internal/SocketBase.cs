@@ -14,6 +14,14 @@ namespace PlayerIOClient.Internal
         private Deserializer deserializer;
         private HttpRequest httpRequest;
 
+        public abstract string ID { get; }
+
+        public abstract void SendBytes(byte[] bytes);
+
+        public abstract void SendBytes(byte[] bytes, int start, int count);
+
+        public abstract void Disconnect();
+
         public Protocol AsProtocol
         {
             get { return _protocol; }

@@ -12,10 +12,10 @@ namespace PlayerIOClient.Internal {
 
 			public UrlMap(string redirectMap) {
 				// The map is a flat list in the form key|value|key|value. A trailing key with no
-				// value makes entries[i + 1] throw.
+				// value is left out.
 				var entries = (redirectMap ?? "").Split(new char[]{ '|' });
 				map = new Dictionary<string, string>(entries.Length / 2);
-				for (int i = 0; i != entries.Length; i += 2) {
+				for (int i = 0; i + 1 < entries.Length; i += 2) {
 					switch (entries[i]) {
 						// Both names set the same base URL. If a key appears more than once, the
 						// last one wins.
@@ -33,6 +33,25 @@ namespace PlayerIOClient.Internal {
 					}
 				}
 			}
+
+			public string GetUrl(string path, bool secure) {
+				string mapped;
+				return (secure ? secureBaseUrl : baseUrl) + (map.TryGetValue(path, out mapped) ? mapped : path);
+			}
+		}
+
+		private string gameId;
+
+		public __PlayerIO_GameFS_Map__(string gameId) {
+			this.gameId = gameId;
+		}
+
+		public override string GetUrl(string path, bool secure) {
+			UrlMap urlMap = null;
+			lock (typeof(__PlayerIO_GameFS_Map__)) {
+				if (urlMaps != null) urlMaps.TryGetValue(gameId, out urlMap);
+			}
+			return urlMap == null ? path : urlMap.GetUrl(path, secure);
 		}
 
 		static internal void SetMap(string gameId, string map) {

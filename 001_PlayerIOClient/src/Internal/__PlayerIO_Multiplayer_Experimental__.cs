@@ -6,14 +6,14 @@ using System.Net.Sockets;
 using PlayerIOClient.Internal;
 using System.Net;
 using UnityEngine;
-using endpoint = PlayerIOClient.Internal.__PlayerIO_WWW_Channel__.endpoint;
+using endpoint = PlayerIOClient.Internal.ApiChannel.ServerEndpoint;
 
 namespace PlayerIOClient.Internal {
 	class __PlayerIO_Multiplayer_Experimental__ : Multiplayer {
-		private __PlayerIO_WWW_Channel__ channel;
+		private ApiChannel channel;
 		private Action<string> debugChannel;
 
-		public __PlayerIO_Multiplayer_Experimental__(__PlayerIO_WWW_Channel__ channel) {
+		public __PlayerIO_Multiplayer_Experimental__(ApiChannel channel) {
 			this.channel = channel;
 		}
 
@@ -53,14 +53,14 @@ namespace PlayerIOClient.Internal {
 			new Connection(
 				endpoints[0], getIPEndpoint, joinKey, joinData, successCallback,
 				delegate(SocketError error) {
-					if (debugChannel != null) debugChannel(string.Format("Error connecting to: {0}:{1} {2}", endpoints[0], endpoints[0].port, error));
-					string address = endpoints[0].address.ToString();
+					if (debugChannel != null) debugChannel(string.Format("Error connecting to: {0}:{1} {2}", endpoints[0], endpoints[0].Port, error));
+					string address = endpoints[0].Address.ToString();
 					// On NetworkUnreachable, the host is resolved to all of its addresses and the
 					// method tries again. This happens only once per address, tracked in
 					// dnsExpanded, so a host that stays unreachable moves on to the next endpoint
 					// instead of looping.
 					if (error == SocketError.NetworkUnreachable && !dnsExpanded.ContainsKey(address)) {
-						endpoints = performDnsExpansion(endpoints, endpoints[0].address);
+						endpoints = performDnsExpansion(endpoints, endpoints[0].Address);
 						dnsExpanded[address] = true;
 						if (debugChannel != null) debugChannel("Trying to connect to expanded endpoint... ");
 						connect(endpoints, joinKey, dnsExpanded, joinData, successCallback, errorCallback);
@@ -84,16 +84,16 @@ namespace PlayerIOClient.Internal {
 			if (debugChannel != null) {
 				var sb = new System.Text.StringBuilder();
 				sb.AppendLine("performDnsExpansion.input:");
-				input.ForEach(ep => sb.AppendLine("  " + ep.address + " " + ep.port));
+				input.ForEach(ep => sb.AppendLine("  " + ep.Address + " " + ep.Port));
 				debugChannel(sb.ToString());
 			}
 			var newAddresses = dnsLookup(addressToExpandAndReplace.ToString());
 							
 			var output = new List<endpoint>();
 			foreach (var ep in input) {
-				if (ep.address.Equals(addressToExpandAndReplace)) {
+				if (ep.Address.Equals(addressToExpandAndReplace)) {
 					foreach (var newAddress in newAddresses) {
-						output.Add(new endpoint { address = newAddress.ToString(), port = ep.port });
+						output.Add(new endpoint { Address = newAddress.ToString(), Port = ep.Port });
 					}
 				} else {
 					output.Add(ep);
@@ -102,7 +102,7 @@ namespace PlayerIOClient.Internal {
 			if (debugChannel!= null) {
 				var sb = new System.Text.StringBuilder();
 				sb.AppendLine("performDnsExpansion.output:");
-				output.ForEach(ep => sb.AppendLine("  " + ep.address + " " + ep.port));
+				output.ForEach(ep => sb.AppendLine("  " + ep.Address + " " + ep.Port));
 				debugChannel(sb.ToString());
 			}
 			return output;
@@ -144,12 +144,12 @@ namespace PlayerIOClient.Internal {
 		/// </summary>
 		private IPEndPoint getIPEndpoint(endpoint input) {
 			IPAddress ip;
-			if (IPAddress.TryParse(input.address, out ip)) {
-				return new IPEndPoint(ip, input.port);
+			if (IPAddress.TryParse(input.Address, out ip)) {
+				return new IPEndPoint(ip, input.Port);
 			} else {
-				var dns = dnsLookup(input.address);
+				var dns = dnsLookup(input.Address);
 				if (dns.Length == 0) return null;
-				return new IPEndPoint(dns[0], input.port);
+				return new IPEndPoint(dns[0], input.Port);
 			}
 		}
 
@@ -164,18 +164,18 @@ namespace PlayerIOClient.Internal {
 			// that single one.
 			if (DevelopmentServer != null) {
 				endpoints.Clear();
-				endpoints.Add(new endpoint { address = DevelopmentServer.Address, port = DevelopmentServer.Port });
+				endpoints.Add(new endpoint { Address = DevelopmentServer.Address, Port = DevelopmentServer.Port });
 				return endpoints;
 			}
 			if (GameServerEndpointFilter != null) {
 				var input = new List<ServerEndpoint>(endpoints.Count);
 				foreach (var ep in endpoints) {
-					input.Add(new ServerEndpoint(ep.address, ep.port));
+					input.Add(new ServerEndpoint(ep.Address, ep.Port));
 				}
-				var output = GameServerEndpointFilter(input);
 				endpoints.Clear();
-				foreach (var ep in output) {
-					endpoints.Add(new endpoint { address = ep.Address, port = ep.Port });
+				foreach (var ep in input) {
+					var output = GameServerEndpointFilter(ep);
+					endpoints.Add(new endpoint { Address = output.Address, Port = output.Port });
 				}
 				return endpoints;
 			}
@@ -187,7 +187,7 @@ namespace PlayerIOClient.Internal {
 				var input = endpoints;
 				var output = new List<endpoint>();
 				foreach (var ep in input) {
-					if (ep.port < 1024) {
+					if (ep.Port < 1024) {
 						output.Add(ep);
 					} else {
 						output.Insert(0, ep);

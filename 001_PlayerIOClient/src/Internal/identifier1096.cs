@@ -52,7 +52,7 @@ namespace PlayerIOClient.Internal
 
             if (!identifier1089.identifier1090) throw new ApplicationException("Dialogs aren't supported on the current runtime platform.");
 
-            webview = identifier1089.Create(identifier1077.Get().gameObject);
+            webview = identifier1089.Create(__PlayerIO_UnityInterop.Get().gameObject);
             string dialogAddress = "http://dialogs.example/dialog/" + dialog;
 
             var parameters = new Dictionary<string, string> {
@@ -64,7 +64,7 @@ namespace PlayerIOClient.Internal
                 { "width", (Screen.width - margin * 2).ToString() },
                 { "height", (Screen.height - margin * 2 - barHeight * 2).ToString() },
                 { "dpi", ((int) Screen.dpi).ToString() },
-                { "arguments", identifier1076.EncodeStringDictionary(options) },
+                { "arguments", __PlayerIO__.EncodeStringDictionary(options) },
                 { "supports", "playerio.extension.supports" },
                 { "ncache", DateTime.UtcNow.Ticks.ToString() }
             };
@@ -78,7 +78,7 @@ namespace PlayerIOClient.Internal
             }
 
             GameObject dialogBox = new GameObject("Dialog-" + Guid.NewGuid().ToString().Replace("-", ""));
-            dialogBox.transform.parent = identifier1077.Get().transform;
+            dialogBox.transform.parent = __PlayerIO_UnityInterop.Get().transform;
             animations = dialogBox.AddComponent<__PlayerIO_DialogBox_Animations>();
 
 			// These fields are static, so they apply to every dialog box.
@@ -94,8 +94,8 @@ namespace PlayerIOClient.Internal
                     case identifier1089.identifier1093.MessageFromPage:
                         // The page message must carry "type" and "arguments". A missing key throws
                         // KeyNotFoundException.
-                        var message = identifier1076.DecodeStringDictionary(arguments);
-                        var inner = identifier1076.DecodeStringDictionary(message["arguments"]);
+                        var message = __PlayerIO__.DecodeStringDictionary(arguments);
+                        var inner = __PlayerIO__.DecodeStringDictionary(message["arguments"]);
                         switch (message["type"])
                         {
                             case "loaded":
