@@ -151,10 +151,6 @@ namespace UnityEngine
 
         internal Component AddComponent(Type type)
         {
-            if (destroyed)
-            {
-                throw new InvalidOperationException("The game object '" + name + "' has been destroyed.");
-            }
             if (typeof(Transform).IsAssignableFrom(type))
             {
                 return ReplaceTransform(type);
@@ -202,14 +198,6 @@ namespace UnityEngine
 
         internal void SetParent(GameObject parent)
         {
-            for (GameObject above = parent; above != null; above = above.parentObject)
-            {
-                if (above == this)
-                {
-                    Debug.LogError("Cannot make '" + name + "' a child of itself or of its own child.");
-                    return;
-                }
-            }
             bool wasActive = activeInHierarchy;
             Unlink();
             parentObject = parent;
@@ -325,11 +313,6 @@ namespace UnityEngine
 
         internal override void Teardown()
         {
-            if (this is Transform)
-            {
-                Debug.LogError("Destroying the transform component is not permitted; destroy the game object instead.");
-                return;
-            }
             gameObject.RemoveComponent(this);
         }
     }
@@ -348,10 +331,6 @@ namespace UnityEngine
         /// </summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            if (routine == null)
-            {
-                throw new ArgumentNullException("routine");
-            }
             if (!this || !gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");

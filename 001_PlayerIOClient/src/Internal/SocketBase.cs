@@ -47,6 +47,10 @@ namespace PlayerIOClient.Internal
                 case Protocol.Binary:
                     deserializer = serializer;
                     break;
+                case Protocol.WebsocketRfc6544Binary:
+                case Protocol.WebsocketV76Base64:
+                    deserializer = new WebSocketDeserializer(serializer, newProtocol == Protocol.WebsocketV76Base64);
+                    break;
             }
             if (isAutoSelection)
                 OnAutoProtocolSelection(newProtocol);
@@ -59,6 +63,8 @@ namespace PlayerIOClient.Internal
             switch (AsProtocol)
             {
                 case Protocol.Binary:
+                case Protocol.WebsocketRfc6544Binary:
+                case Protocol.WebsocketV76Base64:
                     if (message.SerializedCache_Binary == null)
                     {
                         using (var sender = new BinarySender())
@@ -73,6 +79,8 @@ namespace PlayerIOClient.Internal
                 case Protocol.Auto:
                     throw new Exception("You can't send from a connection with Auto Protocol. First set the protcol to the desired type.");
             }
+            if (AsProtocol != Protocol.Binary)
+                serialized = new Message.Serialized(WebSocketDeserializer.Frame(serialized, AsProtocol == Protocol.WebsocketV76Base64));
             SendBytes(serialized.Array, serialized.Start, serialized.Count);
         }
 
@@ -137,6 +145,7 @@ namespace PlayerIOClient.Internal
                     using (var output = new MemoryStream(2048))
                     using (var replyWriter = new StreamWriter(output, Encoding.ASCII))
                     {
+                        replyWriter.NewLine = "\r\n";
                         Dictionary<string, string> headers = httpRequest.Headers;
 
                         replyWriter.WriteLine("HTTP/1.1 101 WebSocket Protocol Handshake");
@@ -185,6 +194,7 @@ namespace PlayerIOClient.Internal
                         using (var output = new MemoryStream(2048))
                         using (var replyWriter = new StreamWriter(output))
                         {
+                            replyWriter.NewLine = "\r\n";
                             replyWriter.WriteLine("HTTP/1.1 200 OK");
                             httpReply.Headers["Cache-Control"] = "private";
                             httpReply.Headers["Content-Type"] = httpReply.ContentType;
