@@ -14,7 +14,7 @@ using Queue = PlayerIOClient.Internal.__PlayerIO_WWW_UnityMessageQueue__;
 
 public class ClientTests
 {
-    class Collector : MessageHandler
+    internal class Collector : MessageHandler
     {
         public List<Msg> Got = new List<Msg>();
         public override void GotMessage(Msg message) { lock (Got) Got.Add(message); }

@@ -61,7 +61,16 @@ namespace PlayerIOClient.Internal
                 return;
             }
             DataCounter.Received(count, 0);
-            ReceivedBytes(buffer, 0, count);
+            try
+            {
+                ReceivedBytes(buffer, 0, count);
+            }
+            catch (Exception e)
+            {
+                LogWarn("Unhandled exception while reading from client@" + ID + ", disconnecting.", e);
+                Disconnect();
+                return;
+            }
             if (!disconnected)
                 Start();
         }
