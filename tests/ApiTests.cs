@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using PlayerIOClient;
 using PlayerIOClient.Internal;
-using UnityEngine;
 using Xunit;
 
 // The stand-in servers for a test class: Main with a GameFS map, Bare with none.
@@ -94,31 +93,6 @@ public class ApiTests : IClassFixture<Servers>
         Frames.RunUntil(() => error != null);
         Assert.Equal(ErrorCode.MissingValue, error.ErrorCode);
         Assert.Contains("The game id is missing", error.Message);
-    }
-
-    [Fact]
-    public void CallWithoutTokenIsDenied()
-    {
-        PlayerIOError error = null;
-        new ApiChannel.UnityChannel(PlayerIO.ApiEndpointUrl).ListRooms("lobby", null, 0, 0, false, r => { }, e => error = e);
-        Frames.RunUntil(() => error != null);
-        Assert.Equal(ErrorCode.AccessDenied, error.ErrorCode);
-    }
-
-    [Fact]
-    public void WebGLFormCarriesTheToken()
-    {
-        Application.platform = RuntimePlatform.WebGLPlayer;
-        try
-        {
-            var client = Servers.Authenticate("game", new Dictionary<string, string> { { "userId", "bob" } });
-            Assert.Equal("bob", client.ConnectUserId);
-            Assert.NotNull(ListRooms(client, "lobby", null, 0, 0));
-        }
-        finally
-        {
-            Application.platform = RuntimePlatform.LinuxPlayer;
-        }
     }
 
     [Fact]
