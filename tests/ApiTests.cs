@@ -35,6 +35,24 @@ public class Servers : IDisposable
         return client;
     }
 
+    public static ApiChannel Channel()
+    {
+        var channel = new ApiChannel.UnityChannel(PlayerIO.ApiEndpointUrl);
+        ApiChannel.AuthenticateOutput output = null;
+        channel.Authenticate("game", "public", null, null, null, null, null, o => output = o, e => throw e);
+        Frames.RunUntil(() => output != null);
+        return channel;
+    }
+
+    // A room made as Multiplayer.CreateJoinRoom makes it, with the join key it would join with.
+    public static ApiChannel.CreateJoinRoomOutput CreateRoom(ApiChannel channel)
+    {
+        ApiChannel.CreateJoinRoomOutput output = null;
+        channel.CreateJoinRoom(null, "duel", true, null, null, false, false, o => output = o, e => throw e);
+        Frames.RunUntil(() => output != null);
+        return output;
+    }
+
     public void Dispose()
     {
         Main.Stop();
@@ -50,15 +68,6 @@ public class ApiTests : IClassFixture<Servers>
     {
         this.servers = servers;
         PlayerIO.ApiEndpointUrl = Servers.Url(servers.Main);
-    }
-
-    static ApiChannel Channel()
-    {
-        var channel = new ApiChannel.UnityChannel(PlayerIO.ApiEndpointUrl);
-        ApiChannel.AuthenticateOutput output = null;
-        channel.Authenticate("game", "public", null, null, null, null, null, o => output = o, e => throw e);
-        Frames.RunUntil(() => output != null);
-        return channel;
     }
 
     static Connection CreateRoom(Client client, string id, string type, string mode)
@@ -121,7 +130,7 @@ public class ApiTests : IClassFixture<Servers>
     [Fact]
     public void WriteErrorReachesTheServersLog()
     {
-        Channel().WriteError("Unity", "Boom", "in level 3", "at Player.Jump()", null);
+        Servers.Channel().WriteError("Unity", "Boom", "in level 3", "at Player.Jump()", null);
         Frames.RunUntil(() => { lock (servers.Log) return servers.Log.ToString().Contains("Boom (in level 3)"); });
         lock (servers.Log) Assert.Contains("at Player.Jump()", servers.Log.ToString());
     }
@@ -130,7 +139,7 @@ public class ApiTests : IClassFixture<Servers>
     public void SecureLoginInfoGivesAKeyAndANonce()
     {
         ApiChannel.SecureLoginInfoOutput output = null;
-        Channel().SimpleUserGetSecureLoginInfo(o => output = o, e => throw e);
+        Servers.Channel().SimpleUserGetSecureLoginInfo(o => output = o, e => throw e);
         Frames.RunUntil(() => output != null);
         Assert.NotEmpty(output.PublicKey);
         Assert.NotEmpty(output.Nonce);

@@ -107,11 +107,7 @@ public class BrowserTests : IClassFixture<Servers>, IDisposable
     [Fact]
     public void OldStyleClientJoinsWithBase64TextFrames()
     {
-        var channel = new ApiChannel.UnityChannel(PlayerIO.ApiEndpointUrl);
-        ApiChannel.CreateJoinRoomOutput room = null;
-        channel.Authenticate("game", "public", null, null, null, null, null,
-            o => channel.CreateJoinRoom(null, "old", true, null, null, false, false, r => room = r, e => throw e), e => throw e);
-        Frames.RunUntil(() => room != null);
+        var room = Servers.CreateRoom(Servers.Channel());
 
         var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { ReceiveTimeout = 5000 };
         socket.Connect(IPAddress.Loopback, servers.Main.GamePort);

@@ -77,11 +77,8 @@ public class RoomTests : IClassFixture<Servers>
     public void DeadFirstEndpointFailsOverToTheLiveOne()
     {
         // The API gives one endpoint, so this joins as CreateJoinRoom does, with a dead one first.
-        var channel = new ApiChannel.UnityChannel(PlayerIO.ApiEndpointUrl);
-        ApiChannel.CreateJoinRoomOutput output = null;
-        channel.Authenticate("game", "public", null, null, null, null, null,
-            a => channel.CreateJoinRoom(null, "duel", true, null, null, false, false, o => output = o, e => throw e), e => throw e);
-        Frames.RunUntil(() => output != null);
+        var channel = Servers.Channel();
+        var output = Servers.CreateRoom(channel);
         var endpoints = new List<ApiChannel.ServerEndpoint> { new ApiChannel.ServerEndpoint { Address = "127.0.0.1", Port = ClosedPort() } };
         endpoints.AddRange(output.Endpoints);
 
