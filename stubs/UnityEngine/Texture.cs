@@ -9,10 +9,6 @@ namespace UnityEngine
 
         public Texture2D(int width, int height)
         {
-            if (width <= 0 || height <= 0)
-            {
-                throw new ArgumentOutOfRangeException(width <= 0 ? "width" : "height");
-            }
             this.width = width;
             this.height = height;
             _pixels = new Color[width * height];
@@ -82,10 +78,6 @@ namespace UnityEngine
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            if (texture == null)
-            {
-                throw new ArgumentNullException("texture");
-            }
             return new Sprite(texture);
         }
     }
