@@ -43,11 +43,7 @@ namespace UnityEngine
                 if (behaviour && !behaviour.started && behaviour.gameObject.activeInHierarchy)
                 {
                     behaviour.started = true;
-                    object result = Call(behaviour, "Start");
-                    if (result is IEnumerator && behaviour is MonoBehaviour)
-                    {
-                        ((MonoBehaviour)behaviour).StartCoroutine((IEnumerator)result);
-                    }
+                    Call(behaviour, "Start");
                 }
             }
             foreach (Behaviour behaviour in current)

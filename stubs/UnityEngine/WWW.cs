@@ -13,7 +13,7 @@ namespace UnityEngine
 
         volatile bool _isDone;
 
-        /// <summary>Starts posting postData to url (a GET when postData is null).</summary>
+        /// <summary>Starts posting postData to url.</summary>
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             Task.Run(() => Send(url, postData, headers));
@@ -39,25 +39,18 @@ namespace UnityEngine
         {
             try
             {
-                var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
-                if (postData != null)
+                var request = new HttpRequestMessage(HttpMethod.Post, url);
+                request.Content = new ByteArrayContent(postData);
+                foreach (var header in headers)
                 {
-                    request.Content = new ByteArrayContent(postData);
-                }
-                if (headers != null)
-                {
-                    foreach (var header in headers)
+                    if (string.Equals(header.Key, "host", StringComparison.OrdinalIgnoreCase))
                     {
-                        if (string.Equals(header.Key, "host", StringComparison.OrdinalIgnoreCase))
-                        {
-                            request.Headers.Host = header.Value;
-                        }
-                        else if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value) && request.Content != null)
-                        {
-                            request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                        }
+                        request.Headers.Host = header.Value;
                     }
-                }
+                    else if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value))
+                    {
+                        request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                    }
                 using (var response = await Client.SendAsync(request).ConfigureAwait(false))
                 {
                     bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
