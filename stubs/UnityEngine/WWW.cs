@@ -51,6 +51,7 @@ namespace UnityEngine
                     {
                         request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
                     }
+                }
                 using (var response = await Client.SendAsync(request).ConfigureAwait(false))
                 {
                     bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
