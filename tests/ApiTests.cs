@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using PlayerIOClient;
 using PlayerIOClient.Internal;
 using Xunit;
@@ -102,6 +106,32 @@ public class ApiTests : IClassFixture<Servers>
         Frames.RunUntil(() => error != null);
         Assert.Equal(ErrorCode.MissingValue, error.ErrorCode);
         Assert.Contains("The game id is missing", error.Message);
+    }
+
+    [Fact]
+    public void AnswerCutShortGivesAGeneralError()
+    {
+        // No token, status 1, then a string field whose five bytes never come.
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        Task.Run(() =>
+        {
+            using (var client = listener.AcceptTcpClient())
+            {
+                var stream = client.GetStream();
+                var request = new HttpRequest();
+                var buffer = new byte[8192];
+                while (!request.AddBytes(buffer, 0, stream.Read(buffer, 0, buffer.Length))) { }
+                var answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 4\r\nConnection: close\r\n\r\n\0\x01\x0A\x05");
+                stream.Write(answer, 0, answer.Length);
+            }
+        });
+        PlayerIO.ApiEndpointUrl = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+        PlayerIOError error = null;
+        PlayerIO.Authenticate("game", "public", null, null, c => { }, e => error = e);
+        Frames.RunUntil(() => error != null);
+        listener.Stop();
+        Assert.Equal(ErrorCode.GeneralError, error.ErrorCode);
     }
 
     [Fact]

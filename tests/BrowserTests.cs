@@ -88,7 +88,7 @@ public class BrowserTests : IClassFixture<Servers>, IDisposable
             var sent = Regex.Match(Script("window." + id + ".send("), "send\\(\"([^\"]*)\"\\)").Groups[1].Value;
             page.SendAsync(Convert.FromBase64String(sent), WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
             var buffer = new byte[4096];
-            var received = page.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
+            var received = page.ReceiveAsync(new ArraySegment<byte>(buffer), new CancellationTokenSource(5000).Token).Result;
             Page("JavascriptUWebSocketEvent", id + ":M" + Convert.ToBase64String(buffer, 0, received.Count));
         };
         Page("JavascriptUWebSocketEvent", id + ":O");
@@ -118,7 +118,11 @@ public class BrowserTests : IClassFixture<Servers>, IDisposable
         Action<Func<bool>> readUntil = done =>
         {
             while (!done())
-                stream.AddRange(buffer.Take(socket.Receive(buffer)));
+            {
+                var count = socket.Receive(buffer);
+                Assert.NotEqual(0, count); // closed by the server
+                stream.AddRange(buffer.Take(count));
+            }
         };
         var headEnd = 0;
         readUntil(() => (headEnd = Encoding.ASCII.GetString(stream.ToArray()).IndexOf("\r\n\r\n")) > 0 && stream.Count >= headEnd + 20);

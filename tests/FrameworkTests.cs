@@ -6,12 +6,12 @@ using Xunit;
 
 public class FrameworkTests
 {
-    // A 200x100 rect at screen (100, 50): x 0..100 is opaque, x 100..200 transparent.
+    // A 200x100 rect at screen (100, 50) showing the right half of a 4x1 atlas, the left half
+    // transparent: x 0..100 is opaque, x 100..200 transparent.
     static TransparentRaycastCheck MakeButton(bool withSprite)
     {
-        var texture = new Texture2D(2, 1);
-        texture.SetPixel(0, 0, new Color(1, 1, 1, 1));
-        texture.SetPixel(1, 0, new Color(1, 1, 1, 0));
+        var texture = new Texture2D(4, 1);
+        texture.SetPixel(2, 0, new Color(1, 1, 1, 1));
         var button = new GameObject("Button");
         var check = button.AddComponent<TransparentRaycastCheck>();
         var rect = (RectTransform)button.transform;
@@ -19,7 +19,7 @@ public class FrameworkTests
         rect.position = new Vector2(100, 50);
         if (withSprite)
         {
-            button.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, 2, 1), new Vector2(0.5f, 0.5f));
+            button.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(2, 0, 2, 1), new Vector2(0.5f, 0.5f));
         }
         return check;
     }

@@ -73,22 +73,36 @@ public class RoomTests : IClassFixture<Servers>
         Assert.Contains("Unknown join key", error.Message);
     }
 
-    [Fact]
-    public void DeadFirstEndpointFailsOverToTheLiveOne()
+    // Joins as CreateJoinRoom does, over the endpoints given.
+    static (Connection, PlayerIOError) Connect(ApiChannel channel, List<ApiChannel.ServerEndpoint> endpoints, string joinKey)
     {
-        // The API gives one endpoint, so this joins as CreateJoinRoom does, with a dead one first.
-        var channel = Servers.Channel();
-        var output = Servers.CreateRoom(channel);
-        var endpoints = new List<ApiChannel.ServerEndpoint> { new ApiChannel.ServerEndpoint { Address = "127.0.0.1", Port = ClosedPort() } };
-        endpoints.AddRange(output.Endpoints);
-
         Connection connection = null;
         PlayerIOError error = null;
         var connect = typeof(__PlayerIO_Multiplayer_Experimental__).GetMethod("connect", BindingFlags.Instance | BindingFlags.NonPublic);
-        connect.Invoke(new __PlayerIO_Multiplayer_Experimental__(channel), new object[] { endpoints, output.JoinKey, new Dictionary<string, bool>(), null, (Callback<Connection>)(c => connection = c), (Callback<PlayerIOError>)(e => error = e) });
+        connect.Invoke(new __PlayerIO_Multiplayer_Experimental__(channel), new object[] { endpoints, joinKey, new Dictionary<string, bool>(), null, (Callback<Connection>)(c => connection = c), (Callback<PlayerIOError>)(e => error = e) });
         Frames.RunUntil(() => connection != null || error != null);
+        return (connection, error);
+    }
+
+    [Fact]
+    public void UnresolvableAndDeadEndpointsFailOverToTheLiveOneAndNoEndpointIsAnError()
+    {
+        // The API gives one endpoint, so a host that does not resolve and a dead port go first here.
+        var channel = Servers.Channel();
+        var output = Servers.CreateRoom(channel);
+        var endpoints = new List<ApiChannel.ServerEndpoint>
+        {
+            new ApiChannel.ServerEndpoint { Address = "nohost.invalid", Port = 80 },
+            new ApiChannel.ServerEndpoint { Address = "127.0.0.1", Port = ClosedPort() }
+        };
+        endpoints.AddRange(output.Endpoints);
+
+        var (connection, error) = Connect(channel, endpoints, output.JoinKey);
         Assert.Null(error);
         connection.Disconnect();
+
+        (_, error) = Connect(channel, new List<ApiChannel.ServerEndpoint>(), output.JoinKey);
+        Assert.Contains("no endpoints", error.Message);
     }
 
     [Fact]

@@ -69,16 +69,20 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        Sprite(Texture2D texture)
+        Sprite(Texture2D texture, Rect rect)
         {
             this.texture = texture;
+            textureRect = rect;
         }
 
         public Texture2D texture { get; }
 
+        /// <summary>Where the sprite lies in its texture, in pixels; nothing is packed here.</summary>
+        public Rect textureRect { get; }
+
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite(texture);
+            return new Sprite(texture, rect);
         }
     }
 }

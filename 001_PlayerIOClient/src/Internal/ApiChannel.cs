@@ -2202,6 +2202,8 @@ where E : Exception;
 			{
 				var request = this.getRequest<A>(method, args);
 				yield return request;
+				// Set once the answer is read, so that a throw from a callback is not reported as the call's error.
+				var answered = false;
 				try
 				{
 					if(string.IsNullOrEmpty(request.error))
@@ -2210,11 +2212,15 @@ where E : Exception;
 						{
 							if(this.readHeader(stream))
 							{
-								if(success != null) success(identifier1129.Deserialize<O>(stream));
+								var output = identifier1129.Deserialize<O>(stream);
+								answered = true;
+								if(success != null) success(output);
 							}
 							else
 							{
-								if(error != null) error(ApiChannel.GetError<E>(stream));
+								var apiError = ApiChannel.GetError<E>(stream);
+								answered = true;
+								if(error != null) error(apiError);
 							}
 						}
 					}
@@ -2226,6 +2232,7 @@ where E : Exception;
 				}
 				catch(Exception ex) {
 					UnityEngine.Debug.LogError(ex.ToString());
+					if(!answered && error != null) error(new PlayerIOError(ErrorCode.GeneralError, ex.Message) as E);
 				}
 			}
 			private bool readHeader(Stream responseStream)

@@ -164,7 +164,9 @@ namespace PlayerIOClient.Internal
                         {
                             const string guid = "258EAFA5-E914-47DA-95CA-C5AB0DC85B11";
                             string webSocketResponseKey = headers["sec-websocket-key"] + guid;
-                            string responseHash = Convert.ToBase64String(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes(webSocketResponseKey)));
+                            string responseHash;
+                            using (var sha1 = SHA1.Create())
+                                responseHash = Convert.ToBase64String(sha1.ComputeHash(Encoding.UTF8.GetBytes(webSocketResponseKey)));
                             replyWriter.WriteLine("Sec-WebSocket-Accept: " + responseHash);
 
                             replyWriter.WriteLine("");
@@ -179,7 +181,9 @@ namespace PlayerIOClient.Internal
                             httpRequest.Body.Read(challengeResponse, 8, 8);
                             addKeyBytes(challengeResponse, 0, headers["sec-websocket-key1"]);
                             addKeyBytes(challengeResponse, 4, headers["sec-websocket-key2"]);
-                            var hash = MD5.Create().ComputeHash(challengeResponse);
+                            byte[] hash;
+                            using (var md5 = MD5.Create())
+                                hash = md5.ComputeHash(challengeResponse);
                             output.Write(hash, 0, hash.Length);
                             setProtocol(Protocol.WebsocketV76Base64, true);
                         }

@@ -46,9 +46,13 @@ namespace PlayerIOClient.Internal {
 		/// <summary>
 		/// Tries endpoints[0]. On a socket error, the list is retried or shortened and the method
 		/// recurses until either one endpoint connects or none are left. A PlayerIOError fails at
-		/// once without trying the others.
+		/// once without trying the others. An empty list fails at once.
 		/// </summary>
 		private void connect(List<endpoint> endpoints, string joinKey, Dictionary<string, bool> dnsExpanded, Dictionary<string, string> joinData, Callback<Connection> successCallback, Callback<PlayerIOError> errorCallback) {
+			if (endpoints.Count == 0) {
+				if (errorCallback != null) fireCallback(errorCallback, new PlayerIOError(ErrorCode.GeneralError, "Unable to connect, no endpoints"));
+				return;
+			}
 			if (debugChannel != null) debugChannel("Connecting to: " + endpoints[0]);
 			new Connection(
 				endpoints[0], getIPEndpoint, joinKey, joinData, successCallback,
@@ -118,7 +122,8 @@ namespace PlayerIOClient.Internal {
 			IPAddress[] result = null;
 			lock (dnsCache) dnsCache.TryGetValue(address, out result);
 			if (result == null) {
-				var value = Dns.GetHostEntry(address);
+				IPHostEntry value = null;
+				try { value = Dns.GetHostEntry(address); } catch (SocketException) { }
 				if (value != null && value.AddressList != null) {
 					lock (dnsCache) dnsCache[address] = result = value.AddressList;
 				}

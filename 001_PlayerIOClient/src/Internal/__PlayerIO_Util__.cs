@@ -155,7 +155,8 @@ namespace PlayerIOClient.Internal {
 							result.Append(input[i]);
 						} else {
 							// Escape 4 hex digits:
-							if (input[i] >= '\uD800' && input[i] <= '\uDFFF') break;
+							// A surrogate pair is escaped half by half; a lone half is dropped.
+							if (char.IsSurrogate(input[i]) && !char.IsSurrogatePair(input, i) && !(i > 0 && char.IsSurrogatePair(input, i - 1))) break;
 							var digits = new char[4];
 							var tmp = (int)input[i];
 							// Writes the hex digits from least to most significant, filling the

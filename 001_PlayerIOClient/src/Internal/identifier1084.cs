@@ -215,6 +215,7 @@ namespace PlayerIOClient.Internal
                             {
                                 socket.OnClose();
                                 socket.closed = true;
+                                sockets.Remove(id);
                             }
                             break;
                         case 'E':

@@ -116,7 +116,7 @@ namespace PlayerIOClient.Internal
                                 // so the callback may open another dialog.
                                 animations.Animate(__PlayerIO_DialogBox_Animations.Anchor.Center, dialogWidth, 0, duration: 0.25f, callback: () => {
                                     animations.Animate(__PlayerIO_DialogBox_Animations.Anchor.Top, dialogWidth, 0, duration: 0.25f, callback: () => {
-                                        UnityEngine.Object.Destroy(animations);
+                                        UnityEngine.Object.Destroy(dialogBox);
                                         currentDialog = null; 
                                         webview.Dispose();
                                         if (callback != null) callback(inner);

@@ -37,7 +37,9 @@ namespace Framework.Touch
             try
             {
                 //获得像素点位置的透明度。
-                bool isValid = _sprite.texture.GetPixelBilinear(xProportion, yProportion).a > 0.3f;
+                // The sprite may take only part of its texture, as in an atlas.
+                Rect textureRect = _sprite.textureRect;
+                bool isValid = _sprite.texture.GetPixelBilinear((textureRect.x + xProportion * textureRect.width) / _sprite.texture.width, (textureRect.y + yProportion * textureRect.height) / _sprite.texture.height).a > 0.3f;
                 //透明度小于0。3则不接收点击和滑动事件
                 return isValid;
             }
