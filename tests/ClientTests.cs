@@ -73,8 +73,8 @@ public class ClientTests
         };
         // Unknown fields ahead of the rest: field 99 varint 300, field 100 bytes "xy".
         var unknown = new byte[] { 0x98, 0x06, 0xAC, 0x02, 0xA2, 0x06, 2, (byte)'x', (byte)'y' };
-        var got = identifier1129.Deserialize<ApiChannel.AuthenticateOutput>(
-            new System.IO.MemoryStream(unknown.Concat(identifier1129.Serialize(sent)).ToArray()));
+        var got = ProtobufSerializer.Deserialize<ApiChannel.AuthenticateOutput>(
+            new System.IO.MemoryStream(unknown.Concat(ProtobufSerializer.Serialize(sent)).ToArray()));
 
         Assert.Equal(("tok", "u1", true, "map", true, "n", true), (got.Token, got.UserId, got.ShowBranding, got.GameFSRedirectMap, got.IsSocialNetworkUser, got.NotificationClickPayload, got.IsInstalledByPublishingNetwork));
         Assert.Equal(ApiChannel.ApiSecuritySetting.UseHttps, got.ApiSecurity);
@@ -85,8 +85,8 @@ public class ClientTests
         Assert.Equal(new[] { "h1", "h2" }, got.ApiServerHosts);
 
         // Field 1 (Token) as a varint.
-        Assert.Throws<identifier1121.identifier1122>(() =>
-            identifier1129.Deserialize<ApiChannel.AuthenticateOutput>(new System.IO.MemoryStream(new byte[] { 0x08, 0x01 })));
+        Assert.Throws<ProtobufException.WrongWireType>(() =>
+            ProtobufSerializer.Deserialize<ApiChannel.AuthenticateOutput>(new System.IO.MemoryStream(new byte[] { 0x08, 0x01 })));
     }
 
     static (Socket accepted, Socket client) Connect()

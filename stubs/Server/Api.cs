@@ -71,7 +71,7 @@ public partial class StandInServer
         var input = new MemoryStream(bytes);
 
         if (method == 13)
-            return authenticate(identifier1129.Deserialize<ApiChannel.AuthenticateArgs>(input));
+            return authenticate(ProtobufSerializer.Deserialize<ApiChannel.AuthenticateArgs>(input));
         lock (sync)
         {
             if (token == null || !tokens.Contains(token))
@@ -79,9 +79,9 @@ public partial class StandInServer
         }
         switch (method)
         {
-            case 27: return createJoinRoom(identifier1129.Deserialize<ApiChannel.CreateJoinRoomArgs>(input));
-            case 30: return listRooms(identifier1129.Deserialize<ApiChannel.ListRoomsArgs>(input));
-            case 50: return writeError(identifier1129.Deserialize<ApiChannel.WriteErrorArgs>(input));
+            case 27: return createJoinRoom(ProtobufSerializer.Deserialize<ApiChannel.CreateJoinRoomArgs>(input));
+            case 30: return listRooms(ProtobufSerializer.Deserialize<ApiChannel.ListRoomsArgs>(input));
+            case 50: return writeError(ProtobufSerializer.Deserialize<ApiChannel.WriteErrorArgs>(input));
             case 424: return reply(null, new ApiChannel.SecureLoginInfoOutput { PublicKey = publicKey, Nonce = Guid.NewGuid().ToString("N") });
             default: return error(ErrorCode.UnsupportedMethod, "Unknown method " + method);
         }
@@ -176,7 +176,7 @@ public partial class StandInServer
     /// The body: 1, the token's length in two bytes big-endian and the token, or 0 for no token;
     /// then 1 and the output, or 0 and an ApiError.
     /// </summary>
-    private static byte[] reply(string token, identifier1102 message, bool ok = true)
+    private static byte[] reply(string token, IProtobufMessage message, bool ok = true)
     {
         var body = new MemoryStream();
         if (token == null)
@@ -192,7 +192,7 @@ public partial class StandInServer
             body.Write(bytes, 0, bytes.Length);
         }
         body.WriteByte((byte)(ok ? 1 : 0));
-        var content = identifier1129.Serialize(message);
+        var content = ProtobufSerializer.Serialize(message);
         body.Write(content, 0, content.Length);
         return body.ToArray();
     }

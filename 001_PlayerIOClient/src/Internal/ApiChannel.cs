@@ -4,13 +4,14 @@ using System.Collections;
 using System.Text;
 using System.IO;
 using PlayerIOClient.Internal;
+using WireType = Google.Protobuf.WireFormat.WireType;
 
 namespace PlayerIOClient.Internal {
 	public abstract class ApiChannel
 	{
 		public enum ApiSecuritySetting {RespectClientSetting, UseHttp, UseHttps};
 		
-		public class KeyValue : identifier1102
+		public class KeyValue : IProtobufMessage
 		{
 			private string _key;
 			public string Key {
@@ -23,36 +24,36 @@ namespace PlayerIOClient.Internal {
 				get { return _value; }
 				set { _value = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (Key != null) {
-					writer.WriteTag(1, identifier1106.LengthDelimited);
+					writer.WriteTag(1, WireType.LengthDelimited);
 					writer.WriteString(Key);
 				}
 				if (Value != null) {
-					writer.WriteTag(2, identifier1106.LengthDelimited);
+					writer.WriteTag(2, WireType.LengthDelimited);
 					writer.WriteString(Value);
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Key = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(1, "Key");
+								throw new ProtobufException.WrongWireType(1, "Key");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Value = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(2, "Value");
+								throw new ProtobufException.WrongWireType(2, "Value");
 							}
 							continue;
 						default:
@@ -73,10 +74,10 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (Key != null) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetStringSize(Key);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetStringSize(Key);
 				}
 				if (Value != null) {
-					size += identifier1127.GetTagSize(2) + identifier1127.GetStringSize(Value);
+					size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetStringSize(Value);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -84,7 +85,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class PlayerInsightStateData : identifier1102
+		public class PlayerInsightStateData : IProtobufMessage
 		{
 			private int _playersOnline;
 			public int PlayersOnline {
@@ -98,43 +99,43 @@ namespace PlayerIOClient.Internal {
 				get { return _segments; }
 				set { _segments = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (PlayersOnline != 0) {
-					writer.WriteTag(1, identifier1106.Varint);
+					writer.WriteTag(1, WireType.Varint);
 					writer.WriteInt32(PlayersOnline);
 				}
 				if (Segments != null && Segments.Count > 0) {
 					foreach (ApiChannel.KeyValue element in Segments) {
 						if (element != null) {
-							writer.WriteTag(2, identifier1106.LengthDelimited);
+							writer.WriteTag(2, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								PlayersOnline = reader.ReadInt32();
 							} else {
-								throw new identifier1121.identifier1122(1, "PlayersOnline");
+								throw new ProtobufException.WrongWireType(1, "PlayersOnline");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (Segments == null) {
 									Segments = new List<ApiChannel.KeyValue>();
 								}
 								Segments.Add(reader.ReadMessage(new ApiChannel.KeyValue()));
 							} else {
-								throw new identifier1121.identifier1122(2, "Segments");
+								throw new ProtobufException.WrongWireType(2, "Segments");
 							}
 							continue;
 						default:
@@ -155,12 +156,12 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (PlayersOnline != 0) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetInt32Size(PlayersOnline);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetInt32Size(PlayersOnline);
 				}
 				if (Segments != null && Segments.Count > 0) {
 					foreach (ApiChannel.KeyValue element in Segments) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(2) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
@@ -170,7 +171,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class ApiError : identifier1102
+		public class ApiError : IProtobufMessage
 		{
 			private int _errorCode;
 			public int ErrorCode {
@@ -183,36 +184,36 @@ namespace PlayerIOClient.Internal {
 				get { return _message; }
 				set { _message = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (ErrorCode != 0) {
-					writer.WriteTag(1, identifier1106.Varint);
+					writer.WriteTag(1, WireType.Varint);
 					writer.WriteInt32(ErrorCode);
 				}
 				if (Message != null) {
-					writer.WriteTag(2, identifier1106.LengthDelimited);
+					writer.WriteTag(2, WireType.LengthDelimited);
 					writer.WriteString(Message);
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								ErrorCode = reader.ReadInt32();
 							} else {
-								throw new identifier1121.identifier1122(1, "ErrorCode");
+								throw new ProtobufException.WrongWireType(1, "ErrorCode");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Message = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(2, "Message");
+								throw new ProtobufException.WrongWireType(2, "Message");
 							}
 							continue;
 						default:
@@ -233,10 +234,10 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (ErrorCode != 0) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetInt32Size(ErrorCode);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetInt32Size(ErrorCode);
 				}
 				if (Message != null) {
-					size += identifier1127.GetTagSize(2) + identifier1127.GetStringSize(Message);
+					size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetStringSize(Message);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -244,7 +245,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class AuthenticateArgs : identifier1102
+		public class AuthenticateArgs : IProtobufMessage
 		{
 			private string _gameId;
 			public string GameId {
@@ -287,20 +288,20 @@ namespace PlayerIOClient.Internal {
 				get { return _playCodes; }
 				set { _playCodes = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (GameId != null) {
-					writer.WriteTag(1, identifier1106.LengthDelimited);
+					writer.WriteTag(1, WireType.LengthDelimited);
 					writer.WriteString(GameId);
 				}
 				if (ConnectionId != null) {
-					writer.WriteTag(2, identifier1106.LengthDelimited);
+					writer.WriteTag(2, WireType.LengthDelimited);
 					writer.WriteString(ConnectionId);
 				}
 				if (AuthenticationArguments != null && AuthenticationArguments.Count > 0) {
 					foreach (ApiChannel.KeyValue element in AuthenticationArguments) {
 						if (element != null) {
-							writer.WriteTag(3, identifier1106.LengthDelimited);
+							writer.WriteTag(3, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
@@ -308,19 +309,19 @@ namespace PlayerIOClient.Internal {
 				if (PlayerInsightSegments != null && PlayerInsightSegments.Count > 0) {
 					foreach (string element in PlayerInsightSegments) {
 						if (element != null) {
-							writer.WriteTag(4, identifier1106.LengthDelimited);
+							writer.WriteTag(4, WireType.LengthDelimited);
 							writer.WriteString(element);
 						}
 					}
 				}
 				if (ClientAPI != null) {
-					writer.WriteTag(5, identifier1106.LengthDelimited);
+					writer.WriteTag(5, WireType.LengthDelimited);
 					writer.WriteString(ClientAPI);
 				}
 				if (ClientInfo != null && ClientInfo.Count > 0) {
 					foreach (ApiChannel.KeyValue element in ClientInfo) {
 						if (element != null) {
-							writer.WriteTag(6, identifier1106.LengthDelimited);
+							writer.WriteTag(6, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
@@ -328,78 +329,78 @@ namespace PlayerIOClient.Internal {
 				if (PlayCodes != null && PlayCodes.Count > 0) {
 					foreach (string element in PlayCodes) {
 						if (element != null) {
-							writer.WriteTag(7, identifier1106.LengthDelimited);
+							writer.WriteTag(7, WireType.LengthDelimited);
 							writer.WriteString(element);
 						}
 					}
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								GameId = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(1, "GameId");
+								throw new ProtobufException.WrongWireType(1, "GameId");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								ConnectionId = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(2, "ConnectionId");
+								throw new ProtobufException.WrongWireType(2, "ConnectionId");
 							}
 							continue;
 						case 3:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (AuthenticationArguments == null) {
 									AuthenticationArguments = new List<ApiChannel.KeyValue>();
 								}
 								AuthenticationArguments.Add(reader.ReadMessage(new ApiChannel.KeyValue()));
 							} else {
-								throw new identifier1121.identifier1122(3, "AuthenticationArguments");
+								throw new ProtobufException.WrongWireType(3, "AuthenticationArguments");
 							}
 							continue;
 						case 4:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (PlayerInsightSegments == null) {
 									PlayerInsightSegments = new List<string>();
 								}
 								PlayerInsightSegments.Add(reader.ReadString());
 							} else {
-								throw new identifier1121.identifier1122(4, "PlayerInsightSegments");
+								throw new ProtobufException.WrongWireType(4, "PlayerInsightSegments");
 							}
 							continue;
 						case 5:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								ClientAPI = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(5, "ClientAPI");
+								throw new ProtobufException.WrongWireType(5, "ClientAPI");
 							}
 							continue;
 						case 6:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (ClientInfo == null) {
 									ClientInfo = new List<ApiChannel.KeyValue>();
 								}
 								ClientInfo.Add(reader.ReadMessage(new ApiChannel.KeyValue()));
 							} else {
-								throw new identifier1121.identifier1122(6, "ClientInfo");
+								throw new ProtobufException.WrongWireType(6, "ClientInfo");
 							}
 							continue;
 						case 7:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (PlayCodes == null) {
 									PlayCodes = new List<string>();
 								}
 								PlayCodes.Add(reader.ReadString());
 							} else {
-								throw new identifier1121.identifier1122(7, "PlayCodes");
+								throw new ProtobufException.WrongWireType(7, "PlayCodes");
 							}
 							continue;
 						default:
@@ -420,39 +421,39 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (GameId != null) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetStringSize(GameId);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetStringSize(GameId);
 				}
 				if (ConnectionId != null) {
-					size += identifier1127.GetTagSize(2) + identifier1127.GetStringSize(ConnectionId);
+					size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetStringSize(ConnectionId);
 				}
 				if (AuthenticationArguments != null && AuthenticationArguments.Count > 0) {
 					foreach (ApiChannel.KeyValue element in AuthenticationArguments) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(3) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(3) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
 				if (PlayerInsightSegments != null && PlayerInsightSegments.Count > 0) {
 					foreach (string element in PlayerInsightSegments) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(4) + identifier1127.GetStringSize(element);
+							size += ProtobufSize.GetTagSize(4) + ProtobufSize.GetStringSize(element);
 						}
 					}
 				}
 				if (ClientAPI != null) {
-					size += identifier1127.GetTagSize(5) + identifier1127.GetStringSize(ClientAPI);
+					size += ProtobufSize.GetTagSize(5) + ProtobufSize.GetStringSize(ClientAPI);
 				}
 				if (ClientInfo != null && ClientInfo.Count > 0) {
 					foreach (ApiChannel.KeyValue element in ClientInfo) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(6) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(6) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
 				if (PlayCodes != null && PlayCodes.Count > 0) {
 					foreach (string element in PlayCodes) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(7) + identifier1127.GetStringSize(element);
+							size += ProtobufSize.GetTagSize(7) + ProtobufSize.GetStringSize(element);
 						}
 					}
 				}
@@ -462,7 +463,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class AuthenticateOutput : identifier1102
+		public class AuthenticateOutput : IProtobufMessage
 		{
 			private string _token;
 			public string Token {
@@ -545,185 +546,185 @@ namespace PlayerIOClient.Internal {
 				get { return _apiServerHosts; }
 				set { _apiServerHosts = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (Token != null) {
-					writer.WriteTag(1, identifier1106.LengthDelimited);
+					writer.WriteTag(1, WireType.LengthDelimited);
 					writer.WriteString(Token);
 				}
 				if (UserId != null) {
-					writer.WriteTag(2, identifier1106.LengthDelimited);
+					writer.WriteTag(2, WireType.LengthDelimited);
 					writer.WriteString(UserId);
 				}
 				if (ShowBranding != false) {
-					writer.WriteTag(3, identifier1106.Varint);
+					writer.WriteTag(3, WireType.Varint);
 					writer.WriteBool(ShowBranding);
 				}
 				if (GameFSRedirectMap != null) {
-					writer.WriteTag(4, identifier1106.LengthDelimited);
+					writer.WriteTag(4, WireType.LengthDelimited);
 					writer.WriteString(GameFSRedirectMap);
 				}
 				if (PlayerInsightState != null) {
-					writer.WriteTag(5, identifier1106.LengthDelimited);
+					writer.WriteTag(5, WireType.LengthDelimited);
 					writer.WriteMessage(PlayerInsightState, sizeCacheId);
 				}
 				if (StartDialogs != null && StartDialogs.Count > 0) {
 					foreach (ApiChannel.StartDialog element in StartDialogs) {
 						if (element != null) {
-							writer.WriteTag(6, identifier1106.LengthDelimited);
+							writer.WriteTag(6, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
 				}
 				if (IsSocialNetworkUser != false) {
-					writer.WriteTag(7, identifier1106.Varint);
+					writer.WriteTag(7, WireType.Varint);
 					writer.WriteBool(IsSocialNetworkUser);
 				}
 				if (NewPlayCodes != null && NewPlayCodes.Count > 0) {
 					foreach (string element in NewPlayCodes) {
 						if (element != null) {
-							writer.WriteTag(8, identifier1106.LengthDelimited);
+							writer.WriteTag(8, WireType.LengthDelimited);
 							writer.WriteString(element);
 						}
 					}
 				}
 				if (NotificationClickPayload != null) {
-					writer.WriteTag(9, identifier1106.LengthDelimited);
+					writer.WriteTag(9, WireType.LengthDelimited);
 					writer.WriteString(NotificationClickPayload);
 				}
 				if (IsInstalledByPublishingNetwork != false) {
-					writer.WriteTag(10, identifier1106.Varint);
+					writer.WriteTag(10, WireType.Varint);
 					writer.WriteBool(IsInstalledByPublishingNetwork);
 				}
 				if (Deprecated1 != null && Deprecated1.Count > 0) {
 					foreach (string element in Deprecated1) {
 						if (element != null) {
-							writer.WriteTag(11, identifier1106.LengthDelimited);
+							writer.WriteTag(11, WireType.LengthDelimited);
 							writer.WriteString(element);
 						}
 					}
 				}
 				if (ApiSecurity != 0) {
-					writer.WriteTag(12, identifier1106.Varint);
+					writer.WriteTag(12, WireType.Varint);
 					writer.WriteInt32((int) ApiSecurity);
 				}
 				if (ApiServerHosts != null && ApiServerHosts.Count > 0) {
 					foreach (string element in ApiServerHosts) {
 						if (element != null) {
-							writer.WriteTag(13, identifier1106.LengthDelimited);
+							writer.WriteTag(13, WireType.LengthDelimited);
 							writer.WriteString(element);
 						}
 					}
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Token = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(1, "Token");
+								throw new ProtobufException.WrongWireType(1, "Token");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								UserId = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(2, "UserId");
+								throw new ProtobufException.WrongWireType(2, "UserId");
 							}
 							continue;
 						case 3:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								ShowBranding = reader.ReadBool();
 							} else {
-								throw new identifier1121.identifier1122(3, "ShowBranding");
+								throw new ProtobufException.WrongWireType(3, "ShowBranding");
 							}
 							continue;
 						case 4:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								GameFSRedirectMap = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(4, "GameFSRedirectMap");
+								throw new ProtobufException.WrongWireType(4, "GameFSRedirectMap");
 							}
 							continue;
 						case 5:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								PlayerInsightState = reader.ReadMessage(new ApiChannel.PlayerInsightStateData());
 							} else {
-								throw new identifier1121.identifier1122(5, "PlayerInsightState");
+								throw new ProtobufException.WrongWireType(5, "PlayerInsightState");
 							}
 							continue;
 						case 6:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (StartDialogs == null) {
 									StartDialogs = new List<ApiChannel.StartDialog>();
 								}
 								StartDialogs.Add(reader.ReadMessage(new ApiChannel.StartDialog()));
 							} else {
-								throw new identifier1121.identifier1122(6, "StartDialogs");
+								throw new ProtobufException.WrongWireType(6, "StartDialogs");
 							}
 							continue;
 						case 7:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								IsSocialNetworkUser = reader.ReadBool();
 							} else {
-								throw new identifier1121.identifier1122(7, "IsSocialNetworkUser");
+								throw new ProtobufException.WrongWireType(7, "IsSocialNetworkUser");
 							}
 							continue;
 						case 8:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (NewPlayCodes == null) {
 									NewPlayCodes = new List<string>();
 								}
 								NewPlayCodes.Add(reader.ReadString());
 							} else {
-								throw new identifier1121.identifier1122(8, "NewPlayCodes");
+								throw new ProtobufException.WrongWireType(8, "NewPlayCodes");
 							}
 							continue;
 						case 9:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								NotificationClickPayload = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(9, "NotificationClickPayload");
+								throw new ProtobufException.WrongWireType(9, "NotificationClickPayload");
 							}
 							continue;
 						case 10:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								IsInstalledByPublishingNetwork = reader.ReadBool();
 							} else {
-								throw new identifier1121.identifier1122(10, "IsInstalledByPublishingNetwork");
+								throw new ProtobufException.WrongWireType(10, "IsInstalledByPublishingNetwork");
 							}
 							continue;
 						case 11:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (Deprecated1 == null) {
 									Deprecated1 = new List<string>();
 								}
 								Deprecated1.Add(reader.ReadString());
 							} else {
-								throw new identifier1121.identifier1122(11, "Deprecated1");
+								throw new ProtobufException.WrongWireType(11, "Deprecated1");
 							}
 							continue;
 						case 12:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								ApiSecurity = (ApiChannel.ApiSecuritySetting) reader.ReadInt32();
 							} else {
-								throw new identifier1121.identifier1122(12, "ApiSecurity");
+								throw new ProtobufException.WrongWireType(12, "ApiSecurity");
 							}
 							continue;
 						case 13:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (ApiServerHosts == null) {
 									ApiServerHosts = new List<string>();
 								}
 								ApiServerHosts.Add(reader.ReadString());
 							} else {
-								throw new identifier1121.identifier1122(13, "ApiServerHosts");
+								throw new ProtobufException.WrongWireType(13, "ApiServerHosts");
 							}
 							continue;
 						default:
@@ -744,57 +745,57 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (Token != null) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetStringSize(Token);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetStringSize(Token);
 				}
 				if (UserId != null) {
-					size += identifier1127.GetTagSize(2) + identifier1127.GetStringSize(UserId);
+					size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetStringSize(UserId);
 				}
 				if (ShowBranding != false) {
-					size += identifier1127.GetTagSize(3) + identifier1127.GetBoolSize(ShowBranding);
+					size += ProtobufSize.GetTagSize(3) + ProtobufSize.GetBoolSize(ShowBranding);
 				}
 				if (GameFSRedirectMap != null) {
-					size += identifier1127.GetTagSize(4) + identifier1127.GetStringSize(GameFSRedirectMap);
+					size += ProtobufSize.GetTagSize(4) + ProtobufSize.GetStringSize(GameFSRedirectMap);
 				}
 				if (PlayerInsightState != null) {
-					size += identifier1127.GetTagSize(5) + identifier1127.GetMessageSize(PlayerInsightState, sizeCacheId);
+					size += ProtobufSize.GetTagSize(5) + ProtobufSize.GetMessageSize(PlayerInsightState, sizeCacheId);
 				}
 				if (StartDialogs != null && StartDialogs.Count > 0) {
 					foreach (ApiChannel.StartDialog element in StartDialogs) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(6) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(6) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
 				if (IsSocialNetworkUser != false) {
-					size += identifier1127.GetTagSize(7) + identifier1127.GetBoolSize(IsSocialNetworkUser);
+					size += ProtobufSize.GetTagSize(7) + ProtobufSize.GetBoolSize(IsSocialNetworkUser);
 				}
 				if (NewPlayCodes != null && NewPlayCodes.Count > 0) {
 					foreach (string element in NewPlayCodes) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(8) + identifier1127.GetStringSize(element);
+							size += ProtobufSize.GetTagSize(8) + ProtobufSize.GetStringSize(element);
 						}
 					}
 				}
 				if (NotificationClickPayload != null) {
-					size += identifier1127.GetTagSize(9) + identifier1127.GetStringSize(NotificationClickPayload);
+					size += ProtobufSize.GetTagSize(9) + ProtobufSize.GetStringSize(NotificationClickPayload);
 				}
 				if (IsInstalledByPublishingNetwork != false) {
-					size += identifier1127.GetTagSize(10) + identifier1127.GetBoolSize(IsInstalledByPublishingNetwork);
+					size += ProtobufSize.GetTagSize(10) + ProtobufSize.GetBoolSize(IsInstalledByPublishingNetwork);
 				}
 				if (Deprecated1 != null && Deprecated1.Count > 0) {
 					foreach (string element in Deprecated1) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(11) + identifier1127.GetStringSize(element);
+							size += ProtobufSize.GetTagSize(11) + ProtobufSize.GetStringSize(element);
 						}
 					}
 				}
 				if (ApiSecurity != 0) {
-					size += identifier1127.GetTagSize(12) + identifier1127.GetInt32Size((int) ApiSecurity);
+					size += ProtobufSize.GetTagSize(12) + ProtobufSize.GetInt32Size((int) ApiSecurity);
 				}
 				if (ApiServerHosts != null && ApiServerHosts.Count > 0) {
 					foreach (string element in ApiServerHosts) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(13) + identifier1127.GetStringSize(element);
+							size += ProtobufSize.GetTagSize(13) + ProtobufSize.GetStringSize(element);
 						}
 					}
 				}
@@ -804,7 +805,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class StartDialog : identifier1102
+		public class StartDialog : IProtobufMessage
 		{
 			private string _name;
 			public string Name {
@@ -818,43 +819,43 @@ namespace PlayerIOClient.Internal {
 				get { return _arguments; }
 				set { _arguments = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (Name != null) {
-					writer.WriteTag(1, identifier1106.LengthDelimited);
+					writer.WriteTag(1, WireType.LengthDelimited);
 					writer.WriteString(Name);
 				}
 				if (Arguments != null && Arguments.Count > 0) {
 					foreach (ApiChannel.KeyValue element in Arguments) {
 						if (element != null) {
-							writer.WriteTag(2, identifier1106.LengthDelimited);
+							writer.WriteTag(2, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Name = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(1, "Name");
+								throw new ProtobufException.WrongWireType(1, "Name");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (Arguments == null) {
 									Arguments = new List<ApiChannel.KeyValue>();
 								}
 								Arguments.Add(reader.ReadMessage(new ApiChannel.KeyValue()));
 							} else {
-								throw new identifier1121.identifier1122(2, "Arguments");
+								throw new ProtobufException.WrongWireType(2, "Arguments");
 							}
 							continue;
 						default:
@@ -875,12 +876,12 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (Name != null) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetStringSize(Name);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetStringSize(Name);
 				}
 				if (Arguments != null && Arguments.Count > 0) {
 					foreach (ApiChannel.KeyValue element in Arguments) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(2) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
@@ -890,7 +891,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class ServerEndpoint : identifier1102
+		public class ServerEndpoint : IProtobufMessage
 		{
 			private string _address;
 			public string Address {
@@ -903,36 +904,36 @@ namespace PlayerIOClient.Internal {
 				get { return _port; }
 				set { _port = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (Address != null) {
-					writer.WriteTag(1, identifier1106.LengthDelimited);
+					writer.WriteTag(1, WireType.LengthDelimited);
 					writer.WriteString(Address);
 				}
 				if (Port != 0) {
-					writer.WriteTag(2, identifier1106.Varint);
+					writer.WriteTag(2, WireType.Varint);
 					writer.WriteInt32(Port);
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Address = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(1, "Address");
+								throw new ProtobufException.WrongWireType(1, "Address");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								Port = reader.ReadInt32();
 							} else {
-								throw new identifier1121.identifier1122(2, "Port");
+								throw new ProtobufException.WrongWireType(2, "Port");
 							}
 							continue;
 						default:
@@ -953,10 +954,10 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (Address != null) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetStringSize(Address);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetStringSize(Address);
 				}
 				if (Port != 0) {
-					size += identifier1127.GetTagSize(2) + identifier1127.GetInt32Size(Port);
+					size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetInt32Size(Port);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -964,7 +965,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class CreateJoinRoomArgs : identifier1102
+		public class CreateJoinRoomArgs : IProtobufMessage
 		{
 			private string _roomId;
 			public string RoomId {
@@ -1009,24 +1010,24 @@ namespace PlayerIOClient.Internal {
 				get { return _serverDomainNameNeeded; }
 				set { _serverDomainNameNeeded = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (RoomId != null) {
-					writer.WriteTag(1, identifier1106.LengthDelimited);
+					writer.WriteTag(1, WireType.LengthDelimited);
 					writer.WriteString(RoomId);
 				}
 				if (RoomType != null) {
-					writer.WriteTag(2, identifier1106.LengthDelimited);
+					writer.WriteTag(2, WireType.LengthDelimited);
 					writer.WriteString(RoomType);
 				}
 				if (Visible != false) {
-					writer.WriteTag(3, identifier1106.Varint);
+					writer.WriteTag(3, WireType.Varint);
 					writer.WriteBool(Visible);
 				}
 				if (RoomData != null && RoomData.Count > 0) {
 					foreach (ApiChannel.KeyValue element in RoomData) {
 						if (element != null) {
-							writer.WriteTag(4, identifier1106.LengthDelimited);
+							writer.WriteTag(4, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
@@ -1034,80 +1035,80 @@ namespace PlayerIOClient.Internal {
 				if (JoinData != null && JoinData.Count > 0) {
 					foreach (ApiChannel.KeyValue element in JoinData) {
 						if (element != null) {
-							writer.WriteTag(5, identifier1106.LengthDelimited);
+							writer.WriteTag(5, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
 				}
 				if (IsDevRoom != false) {
-					writer.WriteTag(6, identifier1106.Varint);
+					writer.WriteTag(6, WireType.Varint);
 					writer.WriteBool(IsDevRoom);
 				}
 				if (ServerDomainNameNeeded != false) {
-					writer.WriteTag(7, identifier1106.Varint);
+					writer.WriteTag(7, WireType.Varint);
 					writer.WriteBool(ServerDomainNameNeeded);
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								RoomId = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(1, "RoomId");
+								throw new ProtobufException.WrongWireType(1, "RoomId");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								RoomType = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(2, "RoomType");
+								throw new ProtobufException.WrongWireType(2, "RoomType");
 							}
 							continue;
 						case 3:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								Visible = reader.ReadBool();
 							} else {
-								throw new identifier1121.identifier1122(3, "Visible");
+								throw new ProtobufException.WrongWireType(3, "Visible");
 							}
 							continue;
 						case 4:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (RoomData == null) {
 									RoomData = new List<ApiChannel.KeyValue>();
 								}
 								RoomData.Add(reader.ReadMessage(new ApiChannel.KeyValue()));
 							} else {
-								throw new identifier1121.identifier1122(4, "RoomData");
+								throw new ProtobufException.WrongWireType(4, "RoomData");
 							}
 							continue;
 						case 5:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (JoinData == null) {
 									JoinData = new List<ApiChannel.KeyValue>();
 								}
 								JoinData.Add(reader.ReadMessage(new ApiChannel.KeyValue()));
 							} else {
-								throw new identifier1121.identifier1122(5, "JoinData");
+								throw new ProtobufException.WrongWireType(5, "JoinData");
 							}
 							continue;
 						case 6:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								IsDevRoom = reader.ReadBool();
 							} else {
-								throw new identifier1121.identifier1122(6, "IsDevRoom");
+								throw new ProtobufException.WrongWireType(6, "IsDevRoom");
 							}
 							continue;
 						case 7:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								ServerDomainNameNeeded = reader.ReadBool();
 							} else {
-								throw new identifier1121.identifier1122(7, "ServerDomainNameNeeded");
+								throw new ProtobufException.WrongWireType(7, "ServerDomainNameNeeded");
 							}
 							continue;
 						default:
@@ -1128,33 +1129,33 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (RoomId != null) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetStringSize(RoomId);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetStringSize(RoomId);
 				}
 				if (RoomType != null) {
-					size += identifier1127.GetTagSize(2) + identifier1127.GetStringSize(RoomType);
+					size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetStringSize(RoomType);
 				}
 				if (Visible != false) {
-					size += identifier1127.GetTagSize(3) + identifier1127.GetBoolSize(Visible);
+					size += ProtobufSize.GetTagSize(3) + ProtobufSize.GetBoolSize(Visible);
 				}
 				if (RoomData != null && RoomData.Count > 0) {
 					foreach (ApiChannel.KeyValue element in RoomData) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(4) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(4) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
 				if (JoinData != null && JoinData.Count > 0) {
 					foreach (ApiChannel.KeyValue element in JoinData) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(5) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(5) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
 				if (IsDevRoom != false) {
-					size += identifier1127.GetTagSize(6) + identifier1127.GetBoolSize(IsDevRoom);
+					size += ProtobufSize.GetTagSize(6) + ProtobufSize.GetBoolSize(IsDevRoom);
 				}
 				if (ServerDomainNameNeeded != false) {
-					size += identifier1127.GetTagSize(7) + identifier1127.GetBoolSize(ServerDomainNameNeeded);
+					size += ProtobufSize.GetTagSize(7) + ProtobufSize.GetBoolSize(ServerDomainNameNeeded);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -1162,7 +1163,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class CreateJoinRoomOutput : identifier1102
+		public class CreateJoinRoomOutput : IProtobufMessage
 		{
 			private string _roomId;
 			public string RoomId {
@@ -1182,54 +1183,54 @@ namespace PlayerIOClient.Internal {
 				get { return _endpoints; }
 				set { _endpoints = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (RoomId != null) {
-					writer.WriteTag(1, identifier1106.LengthDelimited);
+					writer.WriteTag(1, WireType.LengthDelimited);
 					writer.WriteString(RoomId);
 				}
 				if (JoinKey != null) {
-					writer.WriteTag(2, identifier1106.LengthDelimited);
+					writer.WriteTag(2, WireType.LengthDelimited);
 					writer.WriteString(JoinKey);
 				}
 				if (Endpoints != null && Endpoints.Count > 0) {
 					foreach (ApiChannel.ServerEndpoint element in Endpoints) {
 						if (element != null) {
-							writer.WriteTag(3, identifier1106.LengthDelimited);
+							writer.WriteTag(3, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								RoomId = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(1, "RoomId");
+								throw new ProtobufException.WrongWireType(1, "RoomId");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								JoinKey = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(2, "JoinKey");
+								throw new ProtobufException.WrongWireType(2, "JoinKey");
 							}
 							continue;
 						case 3:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (Endpoints == null) {
 									Endpoints = new List<ApiChannel.ServerEndpoint>();
 								}
 								Endpoints.Add(reader.ReadMessage(new ApiChannel.ServerEndpoint()));
 							} else {
-								throw new identifier1121.identifier1122(3, "Endpoints");
+								throw new ProtobufException.WrongWireType(3, "Endpoints");
 							}
 							continue;
 						default:
@@ -1250,15 +1251,15 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (RoomId != null) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetStringSize(RoomId);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetStringSize(RoomId);
 				}
 				if (JoinKey != null) {
-					size += identifier1127.GetTagSize(2) + identifier1127.GetStringSize(JoinKey);
+					size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetStringSize(JoinKey);
 				}
 				if (Endpoints != null && Endpoints.Count > 0) {
 					foreach (ApiChannel.ServerEndpoint element in Endpoints) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(3) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(3) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
@@ -1268,7 +1269,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class ListRoomsArgs : identifier1102
+		public class ListRoomsArgs : IProtobufMessage
 		{
 			private string _roomType;
 			public string RoomType {
@@ -1300,76 +1301,76 @@ namespace PlayerIOClient.Internal {
 				get { return _onlyDevRooms; }
 				set { _onlyDevRooms = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (RoomType != null) {
-					writer.WriteTag(1, identifier1106.LengthDelimited);
+					writer.WriteTag(1, WireType.LengthDelimited);
 					writer.WriteString(RoomType);
 				}
 				if (SearchCriteria != null && SearchCriteria.Count > 0) {
 					foreach (ApiChannel.KeyValue element in SearchCriteria) {
 						if (element != null) {
-							writer.WriteTag(2, identifier1106.LengthDelimited);
+							writer.WriteTag(2, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
 				}
 				if (ResultLimit != 0) {
-					writer.WriteTag(3, identifier1106.Varint);
+					writer.WriteTag(3, WireType.Varint);
 					writer.WriteInt32(ResultLimit);
 				}
 				if (ResultOffset != 0) {
-					writer.WriteTag(4, identifier1106.Varint);
+					writer.WriteTag(4, WireType.Varint);
 					writer.WriteInt32(ResultOffset);
 				}
 				if (OnlyDevRooms != false) {
-					writer.WriteTag(5, identifier1106.Varint);
+					writer.WriteTag(5, WireType.Varint);
 					writer.WriteBool(OnlyDevRooms);
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								RoomType = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(1, "RoomType");
+								throw new ProtobufException.WrongWireType(1, "RoomType");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (SearchCriteria == null) {
 									SearchCriteria = new List<ApiChannel.KeyValue>();
 								}
 								SearchCriteria.Add(reader.ReadMessage(new ApiChannel.KeyValue()));
 							} else {
-								throw new identifier1121.identifier1122(2, "SearchCriteria");
+								throw new ProtobufException.WrongWireType(2, "SearchCriteria");
 							}
 							continue;
 						case 3:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								ResultLimit = reader.ReadInt32();
 							} else {
-								throw new identifier1121.identifier1122(3, "ResultLimit");
+								throw new ProtobufException.WrongWireType(3, "ResultLimit");
 							}
 							continue;
 						case 4:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								ResultOffset = reader.ReadInt32();
 							} else {
-								throw new identifier1121.identifier1122(4, "ResultOffset");
+								throw new ProtobufException.WrongWireType(4, "ResultOffset");
 							}
 							continue;
 						case 5:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								OnlyDevRooms = reader.ReadBool();
 							} else {
-								throw new identifier1121.identifier1122(5, "OnlyDevRooms");
+								throw new ProtobufException.WrongWireType(5, "OnlyDevRooms");
 							}
 							continue;
 						default:
@@ -1390,23 +1391,23 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (RoomType != null) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetStringSize(RoomType);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetStringSize(RoomType);
 				}
 				if (SearchCriteria != null && SearchCriteria.Count > 0) {
 					foreach (ApiChannel.KeyValue element in SearchCriteria) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(2) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
 				if (ResultLimit != 0) {
-					size += identifier1127.GetTagSize(3) + identifier1127.GetInt32Size(ResultLimit);
+					size += ProtobufSize.GetTagSize(3) + ProtobufSize.GetInt32Size(ResultLimit);
 				}
 				if (ResultOffset != 0) {
-					size += identifier1127.GetTagSize(4) + identifier1127.GetInt32Size(ResultOffset);
+					size += ProtobufSize.GetTagSize(4) + ProtobufSize.GetInt32Size(ResultOffset);
 				}
 				if (OnlyDevRooms != false) {
-					size += identifier1127.GetTagSize(5) + identifier1127.GetBoolSize(OnlyDevRooms);
+					size += ProtobufSize.GetTagSize(5) + ProtobufSize.GetBoolSize(OnlyDevRooms);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -1414,39 +1415,39 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class ListRoomsOutput : identifier1102
+		public class ListRoomsOutput : IProtobufMessage
 		{
 			private List<ApiChannel.RoomInfoData> _rooms;
 			public List<ApiChannel.RoomInfoData> Rooms {
 				get { return _rooms; }
 				set { _rooms = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (Rooms != null && Rooms.Count > 0) {
 					foreach (ApiChannel.RoomInfoData element in Rooms) {
 						if (element != null) {
-							writer.WriteTag(1, identifier1106.LengthDelimited);
+							writer.WriteTag(1, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (Rooms == null) {
 									Rooms = new List<ApiChannel.RoomInfoData>();
 								}
 								Rooms.Add(reader.ReadMessage(new ApiChannel.RoomInfoData()));
 							} else {
-								throw new identifier1121.identifier1122(1, "Rooms");
+								throw new ProtobufException.WrongWireType(1, "Rooms");
 							}
 							continue;
 						default:
@@ -1469,7 +1470,7 @@ namespace PlayerIOClient.Internal {
 				if (Rooms != null && Rooms.Count > 0) {
 					foreach (ApiChannel.RoomInfoData element in Rooms) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(1) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
@@ -1479,7 +1480,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class RoomInfoData : identifier1102
+		public class RoomInfoData : IProtobufMessage
 		{
 			private string _id;
 			public string Id {
@@ -1505,65 +1506,65 @@ namespace PlayerIOClient.Internal {
 				get { return _roomData; }
 				set { _roomData = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (Id != null) {
-					writer.WriteTag(1, identifier1106.LengthDelimited);
+					writer.WriteTag(1, WireType.LengthDelimited);
 					writer.WriteString(Id);
 				}
 				if (RoomType != null) {
-					writer.WriteTag(2, identifier1106.LengthDelimited);
+					writer.WriteTag(2, WireType.LengthDelimited);
 					writer.WriteString(RoomType);
 				}
 				if (OnlineUsers != 0) {
-					writer.WriteTag(3, identifier1106.Varint);
+					writer.WriteTag(3, WireType.Varint);
 					writer.WriteInt32(OnlineUsers);
 				}
 				if (RoomData != null && RoomData.Count > 0) {
 					foreach (ApiChannel.KeyValue element in RoomData) {
 						if (element != null) {
-							writer.WriteTag(4, identifier1106.LengthDelimited);
+							writer.WriteTag(4, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Id = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(1, "Id");
+								throw new ProtobufException.WrongWireType(1, "Id");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								RoomType = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(2, "RoomType");
+								throw new ProtobufException.WrongWireType(2, "RoomType");
 							}
 							continue;
 						case 3:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								OnlineUsers = reader.ReadInt32();
 							} else {
-								throw new identifier1121.identifier1122(3, "OnlineUsers");
+								throw new ProtobufException.WrongWireType(3, "OnlineUsers");
 							}
 							continue;
 						case 4:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (RoomData == null) {
 									RoomData = new List<ApiChannel.KeyValue>();
 								}
 								RoomData.Add(reader.ReadMessage(new ApiChannel.KeyValue()));
 							} else {
-								throw new identifier1121.identifier1122(4, "RoomData");
+								throw new ProtobufException.WrongWireType(4, "RoomData");
 							}
 							continue;
 						default:
@@ -1584,18 +1585,18 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (Id != null) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetStringSize(Id);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetStringSize(Id);
 				}
 				if (RoomType != null) {
-					size += identifier1127.GetTagSize(2) + identifier1127.GetStringSize(RoomType);
+					size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetStringSize(RoomType);
 				}
 				if (OnlineUsers != 0) {
-					size += identifier1127.GetTagSize(3) + identifier1127.GetInt32Size(OnlineUsers);
+					size += ProtobufSize.GetTagSize(3) + ProtobufSize.GetInt32Size(OnlineUsers);
 				}
 				if (RoomData != null && RoomData.Count > 0) {
 					foreach (ApiChannel.KeyValue element in RoomData) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(4) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(4) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
@@ -1605,7 +1606,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class WriteErrorArgs : identifier1102
+		public class WriteErrorArgs : IProtobufMessage
 		{
 			private string _source;
 			public string Source {
@@ -1637,76 +1638,76 @@ namespace PlayerIOClient.Internal {
 				get { return _extraData; }
 				set { _extraData = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (Source != null) {
-					writer.WriteTag(1, identifier1106.LengthDelimited);
+					writer.WriteTag(1, WireType.LengthDelimited);
 					writer.WriteString(Source);
 				}
 				if (Error != null) {
-					writer.WriteTag(2, identifier1106.LengthDelimited);
+					writer.WriteTag(2, WireType.LengthDelimited);
 					writer.WriteString(Error);
 				}
 				if (Details != null) {
-					writer.WriteTag(3, identifier1106.LengthDelimited);
+					writer.WriteTag(3, WireType.LengthDelimited);
 					writer.WriteString(Details);
 				}
 				if (Stacktrace != null) {
-					writer.WriteTag(4, identifier1106.LengthDelimited);
+					writer.WriteTag(4, WireType.LengthDelimited);
 					writer.WriteString(Stacktrace);
 				}
 				if (ExtraData != null && ExtraData.Count > 0) {
 					foreach (ApiChannel.KeyValue element in ExtraData) {
 						if (element != null) {
-							writer.WriteTag(5, identifier1106.LengthDelimited);
+							writer.WriteTag(5, WireType.LengthDelimited);
 							writer.WriteMessage(element, sizeCacheId);
 						}
 					}
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Source = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(1, "Source");
+								throw new ProtobufException.WrongWireType(1, "Source");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Error = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(2, "Error");
+								throw new ProtobufException.WrongWireType(2, "Error");
 							}
 							continue;
 						case 3:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Details = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(3, "Details");
+								throw new ProtobufException.WrongWireType(3, "Details");
 							}
 							continue;
 						case 4:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Stacktrace = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(4, "Stacktrace");
+								throw new ProtobufException.WrongWireType(4, "Stacktrace");
 							}
 							continue;
 						case 5:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								if (ExtraData == null) {
 									ExtraData = new List<ApiChannel.KeyValue>();
 								}
 								ExtraData.Add(reader.ReadMessage(new ApiChannel.KeyValue()));
 							} else {
-								throw new identifier1121.identifier1122(5, "ExtraData");
+								throw new ProtobufException.WrongWireType(5, "ExtraData");
 							}
 							continue;
 						default:
@@ -1727,21 +1728,21 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (Source != null) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetStringSize(Source);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetStringSize(Source);
 				}
 				if (Error != null) {
-					size += identifier1127.GetTagSize(2) + identifier1127.GetStringSize(Error);
+					size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetStringSize(Error);
 				}
 				if (Details != null) {
-					size += identifier1127.GetTagSize(3) + identifier1127.GetStringSize(Details);
+					size += ProtobufSize.GetTagSize(3) + ProtobufSize.GetStringSize(Details);
 				}
 				if (Stacktrace != null) {
-					size += identifier1127.GetTagSize(4) + identifier1127.GetStringSize(Stacktrace);
+					size += ProtobufSize.GetTagSize(4) + ProtobufSize.GetStringSize(Stacktrace);
 				}
 				if (ExtraData != null && ExtraData.Count > 0) {
 					foreach (ApiChannel.KeyValue element in ExtraData) {
 						if (element != null) {
-							size += identifier1127.GetTagSize(5) + identifier1127.GetMessageSize(element, sizeCacheId);
+							size += ProtobufSize.GetTagSize(5) + ProtobufSize.GetMessageSize(element, sizeCacheId);
 						}
 					}
 				}
@@ -1751,16 +1752,16 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class WriteErrorOutput : identifier1102
+		public class WriteErrorOutput : IProtobufMessage
 		{
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						default:
@@ -1786,7 +1787,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class RegistrationErrorData : identifier1102
+		public class RegistrationErrorData : IProtobufMessage
 		{
 			private int _errorCode;
 			public int ErrorCode {
@@ -1823,80 +1824,80 @@ namespace PlayerIOClient.Internal {
 				get { return _captchaError; }
 				set { _captchaError = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (ErrorCode != 0) {
-					writer.WriteTag(1, identifier1106.Varint);
+					writer.WriteTag(1, WireType.Varint);
 					writer.WriteInt32(ErrorCode);
 				}
 				if (Message != null) {
-					writer.WriteTag(2, identifier1106.LengthDelimited);
+					writer.WriteTag(2, WireType.LengthDelimited);
 					writer.WriteString(Message);
 				}
 				if (UsernameError != null) {
-					writer.WriteTag(3, identifier1106.LengthDelimited);
+					writer.WriteTag(3, WireType.LengthDelimited);
 					writer.WriteString(UsernameError);
 				}
 				if (PasswordError != null) {
-					writer.WriteTag(4, identifier1106.LengthDelimited);
+					writer.WriteTag(4, WireType.LengthDelimited);
 					writer.WriteString(PasswordError);
 				}
 				if (EmailError != null) {
-					writer.WriteTag(5, identifier1106.LengthDelimited);
+					writer.WriteTag(5, WireType.LengthDelimited);
 					writer.WriteString(EmailError);
 				}
 				if (CaptchaError != null) {
-					writer.WriteTag(6, identifier1106.LengthDelimited);
+					writer.WriteTag(6, WireType.LengthDelimited);
 					writer.WriteString(CaptchaError);
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.Varint) {
+							if (wireType == WireType.Varint) {
 								ErrorCode = reader.ReadInt32();
 							} else {
-								throw new identifier1121.identifier1122(1, "ErrorCode");
+								throw new ProtobufException.WrongWireType(1, "ErrorCode");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Message = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(2, "Message");
+								throw new ProtobufException.WrongWireType(2, "Message");
 							}
 							continue;
 						case 3:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								UsernameError = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(3, "UsernameError");
+								throw new ProtobufException.WrongWireType(3, "UsernameError");
 							}
 							continue;
 						case 4:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								PasswordError = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(4, "PasswordError");
+								throw new ProtobufException.WrongWireType(4, "PasswordError");
 							}
 							continue;
 						case 5:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								EmailError = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(5, "EmailError");
+								throw new ProtobufException.WrongWireType(5, "EmailError");
 							}
 							continue;
 						case 6:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								CaptchaError = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(6, "CaptchaError");
+								throw new ProtobufException.WrongWireType(6, "CaptchaError");
 							}
 							continue;
 						default:
@@ -1917,22 +1918,22 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (ErrorCode != 0) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetInt32Size(ErrorCode);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetInt32Size(ErrorCode);
 				}
 				if (Message != null) {
-					size += identifier1127.GetTagSize(2) + identifier1127.GetStringSize(Message);
+					size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetStringSize(Message);
 				}
 				if (UsernameError != null) {
-					size += identifier1127.GetTagSize(3) + identifier1127.GetStringSize(UsernameError);
+					size += ProtobufSize.GetTagSize(3) + ProtobufSize.GetStringSize(UsernameError);
 				}
 				if (PasswordError != null) {
-					size += identifier1127.GetTagSize(4) + identifier1127.GetStringSize(PasswordError);
+					size += ProtobufSize.GetTagSize(4) + ProtobufSize.GetStringSize(PasswordError);
 				}
 				if (EmailError != null) {
-					size += identifier1127.GetTagSize(5) + identifier1127.GetStringSize(EmailError);
+					size += ProtobufSize.GetTagSize(5) + ProtobufSize.GetStringSize(EmailError);
 				}
 				if (CaptchaError != null) {
-					size += identifier1127.GetTagSize(6) + identifier1127.GetStringSize(CaptchaError);
+					size += ProtobufSize.GetTagSize(6) + ProtobufSize.GetStringSize(CaptchaError);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -1940,16 +1941,16 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class SecureLoginInfoArgs : identifier1102
+		public class SecureLoginInfoArgs : IProtobufMessage
 		{
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						default:
@@ -1975,7 +1976,7 @@ namespace PlayerIOClient.Internal {
 				return size;
 			}
 		}
-		public class SecureLoginInfoOutput : identifier1102
+		public class SecureLoginInfoOutput : IProtobufMessage
 		{
 			private byte[] _publicKey;
 			public byte[] PublicKey {
@@ -1988,36 +1989,36 @@ namespace PlayerIOClient.Internal {
 				get { return _nonce; }
 				set { _nonce = value; }
 			}
-			public void Serialize(identifier1128 writer, object sizeCacheId)
+			public void Serialize(ProtobufWriter writer, object sizeCacheId)
 			{
 				if (PublicKey != null) {
-					writer.WriteTag(1, identifier1106.LengthDelimited);
+					writer.WriteTag(1, WireType.LengthDelimited);
 					writer.WriteBytes(PublicKey);
 				}
 				if (Nonce != null) {
-					writer.WriteTag(2, identifier1106.LengthDelimited);
+					writer.WriteTag(2, WireType.LengthDelimited);
 					writer.WriteString(Nonce);
 				}
 			}
 
-			public void Deserialize(identifier1126 reader)
+			public void Deserialize(ProtobufReader reader)
 			{
 				int fieldNumber;
-				identifier1106 wireType;
+				WireType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					switch (fieldNumber) {
 						case 1:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								PublicKey = reader.ReadBytes();
 							} else {
-								throw new identifier1121.identifier1122(1, "PublicKey");
+								throw new ProtobufException.WrongWireType(1, "PublicKey");
 							}
 							continue;
 						case 2:
-							if (wireType == identifier1106.LengthDelimited) {
+							if (wireType == WireType.LengthDelimited) {
 								Nonce = reader.ReadString();
 							} else {
-								throw new identifier1121.identifier1122(2, "Nonce");
+								throw new ProtobufException.WrongWireType(2, "Nonce");
 							}
 							continue;
 						default:
@@ -2038,10 +2039,10 @@ namespace PlayerIOClient.Internal {
 				
 				int size = 0;
 				if (PublicKey != null) {
-					size += identifier1127.GetTagSize(1) + identifier1127.GetBytesSize(PublicKey);
+					size += ProtobufSize.GetTagSize(1) + ProtobufSize.GetBytesSize(PublicKey);
 				}
 				if (Nonce != null) {
-					size += identifier1127.GetTagSize(2) + identifier1127.GetStringSize(Nonce);
+					size += ProtobufSize.GetTagSize(2) + ProtobufSize.GetStringSize(Nonce);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -2052,11 +2053,11 @@ namespace PlayerIOClient.Internal {
 		internal virtual string EndpointUrl { get; set; } /// <summary>
 		/// Sends an API request to the specified method.
 		/// </summary>
-		public abstract O Call<A, O, E>(int methodId, A args) where A : identifier1102, new()
-where O : identifier1102, new()
+		public abstract O Call<A, O, E>(int methodId, A args) where A : IProtobufMessage, new()
+where O : IProtobufMessage, new()
 where E : Exception;
-		public abstract void Call<A, O, E>(int methodId, A args, Callback<O> success, Callback<E> error) where A : identifier1102, new()
-where O : identifier1102, new()
+		public abstract void Call<A, O, E>(int methodId, A args, Callback<O> success, Callback<E> error) where A : IProtobufMessage, new()
+where O : IProtobufMessage, new()
 where E : Exception;
 		public abstract string PlayerToken { get; set; }
 
@@ -2126,12 +2127,12 @@ where E : Exception;
 		{
 			if(typeof(E) == typeof(PlayerIOError))
 			{
-				ApiChannel.ApiError apiError = identifier1129.Deserialize<ApiChannel.ApiError>(errorStream);
+				ApiChannel.ApiError apiError = ProtobufSerializer.Deserialize<ApiChannel.ApiError>(errorStream);
 				return new PlayerIOError((ErrorCode)apiError.ErrorCode, apiError.Message) as E;
 			}
 			if(typeof(E) == typeof(PlayerIORegistrationError))
 			{
-				ApiChannel.RegistrationErrorData registrationError = identifier1129.Deserialize<ApiChannel.RegistrationErrorData>(errorStream);
+				ApiChannel.RegistrationErrorData registrationError = ProtobufSerializer.Deserialize<ApiChannel.RegistrationErrorData>(errorStream);
 				return new PlayerIORegistrationError((ErrorCode)registrationError.ErrorCode, registrationError.Message, registrationError.UsernameError, registrationError.PasswordError, registrationError.EmailError, registrationError.CaptchaError) as E;
 			}
 			return new System.Exception("Unexpected error type: " + typeof(E)) as E;
@@ -2156,11 +2157,11 @@ where E : Exception;
 				set { this.headers["playertoken"] = value; }
 			}
 			
-			private UnityEngine.WWW getRequest<A>(int method, PlayerIOClient.Internal.identifier1102 args)
+			private UnityEngine.WWW getRequest<A>(int method, PlayerIOClient.Internal.IProtobufMessage args)
 			{
 				try
 				{
-					var data = identifier1129.Serialize(args);
+					var data = ProtobufSerializer.Serialize(args);
 					if(UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WebGLPlayer)
 					{
 						string xRqPlayerToken = "";
@@ -2196,8 +2197,8 @@ where E : Exception;
 			}
 			
 			System.Collections.IEnumerator call<A, O, E>(int method, A args, Callback<O> success, Callback<E> error)
-			where A : PlayerIOClient.Internal.identifier1102, new()
-			where O : PlayerIOClient.Internal.identifier1102, new()
+			where A : PlayerIOClient.Internal.IProtobufMessage, new()
+			where O : PlayerIOClient.Internal.IProtobufMessage, new()
 			where E : Exception
 			{
 				var request = this.getRequest<A>(method, args);
@@ -2212,7 +2213,7 @@ where E : Exception;
 						{
 							if(this.readHeader(stream))
 							{
-								var output = identifier1129.Deserialize<O>(stream);
+								var output = ProtobufSerializer.Deserialize<O>(stream);
 								answered = true;
 								if(success != null) success(output);
 							}
