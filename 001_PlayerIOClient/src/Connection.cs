@@ -17,7 +17,7 @@ namespace PlayerIOClient
     public class Connection
     {
         private TcpSocket socket;
-        private identifier1084 webSocket;
+        private UWebSocket webSocket;
         private WebSocketReceiver receiver;
         private Callback<Connection> successCallback;
         private Callback<SocketError> socketErrorCallback;
@@ -55,7 +55,7 @@ namespace PlayerIOClient
             if (Application.platform == RuntimePlatform.WebGLPlayer)
             {
                 receiver = new WebSocketReceiver { Connection = this };
-                webSocket = new identifier1084(__PlayerIO_Util__.Get().gameObject, (useSecureConnection ? "wss://" : "ws://") + endpoint.Address + ":" + endpoint.Port);
+                webSocket = new UWebSocket(__PlayerIO_Util__.Get().gameObject, (useSecureConnection ? "wss://" : "ws://") + endpoint.Address + ":" + endpoint.Port);
                 webSocket.OnOpen = delegate { Send(join); };
                 webSocket.OnMessage = delegate(string message)
                 {

@@ -12,7 +12,7 @@ namespace PlayerIOClient.Internal {
 		static public int BarHeight;
 		static public int Margin;
 
-		public identifier1089 WebView;
+		public UWebView WebView;
 		public bool WebViewLoaded;
 
 		private float top, height;

@@ -25,7 +25,7 @@ namespace PlayerIOClient.Internal {
 		}
 
 		public void JavascriptUWebSocketEvent(string input) {
-			identifier1084.JavascriptUWebSocketEvent(input);
+			UWebSocket.JavascriptUWebSocketEvent(input);
 		}
 	}
 }

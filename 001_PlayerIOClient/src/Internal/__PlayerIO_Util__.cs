@@ -30,7 +30,7 @@ namespace PlayerIOClient.Internal {
 					break;
 				case RuntimePlatform.IPhonePlayer:
 				case RuntimePlatform.Android:
-					identifier1096.Show(dialog, options, apiToken, callback);
+					WebViewDialog.Show(dialog, options, apiToken, callback);
 					break;
 				default:
 					throw new PlayerIOError(ErrorCode.GeneralError, "Can't show dialog '" + dialog + "', the dialog system is not available on " + Application.platform + ".");

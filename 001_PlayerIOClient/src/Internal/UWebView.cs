@@ -6,16 +6,16 @@ namespace PlayerIOClient.Internal
     /// <summary>
     /// Abstract embedded web view. Events from the page reach Callback through TriggerEvent.
     /// </summary>
-    abstract class identifier1089
+    abstract class UWebView
     {
-        public enum identifier1093 { PageLoaded, MessageFromPage }
-        public delegate void identifier1092(identifier1093 type, string arguments);
+        public enum EventType { PageLoaded, MessageFromPage }
+        public delegate void EventCallback(EventType type, string arguments);
 
-        public identifier1092 Callback;
+        public EventCallback Callback;
         protected readonly string CallbackReceiverPath;
         protected readonly GameObject CallbackReceiver;
 
-        public abstract string identifier1091 { get; }
+        public abstract string CommunicationMethod { get; }
 
         public abstract void Navigate(string url);
 
@@ -26,7 +26,7 @@ namespace PlayerIOClient.Internal
         /// <summary>
         /// Always false here, so dialogs refuse to start.
         /// </summary>
-        public static bool identifier1090
+        public static bool IsSupported
         {
             get
             {
@@ -37,12 +37,12 @@ namespace PlayerIOClient.Internal
         /// <summary>
         /// Always throws in this class, whatever parent is given.
         /// </summary>
-        public static identifier1089 Create(GameObject parent = null)
+        public static UWebView Create(GameObject parent = null)
         {
 			throw new ApplicationException("UWebView is not supported in the current environment.");
 		}
 
-        internal void TriggerEvent(identifier1093 type, string data)
+        internal void TriggerEvent(EventType type, string data)
         {
             // Callback must be set before the page can raise events, because it is invoked without
             // a null check.

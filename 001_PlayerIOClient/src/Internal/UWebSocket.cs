@@ -11,28 +11,28 @@ namespace PlayerIOClient.Internal
     /// window.&lt;id&gt; and receives its events through JavascriptUWebSocketEvent, routed by id
     /// through the static table.
     /// </summary>
-    class identifier1084
+    class UWebSocket
     {
-        static Dictionary<string, identifier1084> sockets = new Dictionary<string, identifier1084>();
+        static Dictionary<string, UWebSocket> sockets = new Dictionary<string, UWebSocket>();
 
         string id;
         string endpoint;
         string path;
         bool closed;
 
-        public delegate void identifier1085();
-        public identifier1085 OnOpen;
+        public delegate void OpenEventHandler();
+        public OpenEventHandler OnOpen;
 
-        public delegate void identifier1086();
-        public identifier1086 OnClose;
+        public delegate void CloseEventHandler();
+        public CloseEventHandler OnClose;
 
-        public delegate void identifier1087(string message);
-        public identifier1087 OnMessage;
+        public delegate void MessageEventHandler(string message);
+        public MessageEventHandler OnMessage;
 
-        public delegate void identifier1088();
-        public identifier1088 OnError;
+        public delegate void ErrorEventHandler();
+        public ErrorEventHandler OnError;
 
-        public identifier1084(GameObject owner, string endpoint)
+        public UWebSocket(GameObject owner, string endpoint)
         {
             // The "uws" prefix and the dash-free hex make the id a valid script identifier for
             // window.<id>. It also contains no ':', so the event parser can split at the first
@@ -200,7 +200,7 @@ namespace PlayerIOClient.Internal
             if (splitIndex > 0 && message.Length >= splitIndex + 2)
             {
                 string id = message.Substring(0, splitIndex);
-                identifier1084 socket;
+                UWebSocket socket;
                 if (sockets.TryGetValue(id, out socket))
                 {
                     // Handlers are invoked without a null check, so they must be assigned before

@@ -9,9 +9,9 @@ namespace PlayerIOClient.Internal
     /// Shows a server-hosted dialog in a web view and animates its box. Only one dialog can be
     /// active at a time.
     /// </summary>
-    class identifier1096
+    class WebViewDialog
     {
-        static identifier1096 currentDialog = null;
+        static WebViewDialog currentDialog = null;
         /// <summary>
         /// A dpi of 0 means unknown and falls back to 72, giving a ratio of 1. Screen.dpi 326 gives
         /// about 4.53, so margin is 22 and barHeight is 4. This is computed once per run.
@@ -22,7 +22,7 @@ namespace PlayerIOClient.Internal
         int barHeight = (int) (1 * dpiRatio);
 
         __PlayerIO_DialogBox_Animations animations;
-        identifier1089 webview;
+        UWebView webview;
 
         public static void Show(string dialog, Dictionary<string, string> options, string apiToken, Action<Dictionary<string, string>> callback)
         {
@@ -41,22 +41,22 @@ namespace PlayerIOClient.Internal
             {
                 // If the constructor throws, currentDialog stays null and the exception reaches
                 // the caller.
-                currentDialog = new identifier1096(dialog, options, apiToken, callback);
+                currentDialog = new WebViewDialog(dialog, options, apiToken, callback);
             }
         }
 
-        private identifier1096(string dialog, Dictionary<string, string> options, string apiToken, Action<Dictionary<string, string>> callback)
+        private WebViewDialog(string dialog, Dictionary<string, string> options, string apiToken, Action<Dictionary<string, string>> callback)
         {
             // Screen 1080 wide at ratio 1 gives 1080 - 10 = 1070.
             int dialogWidth = Screen.width - margin * 2;
 
-            if (!identifier1089.identifier1090) throw new ApplicationException("Dialogs aren't supported on the current runtime platform.");
+            if (!UWebView.IsSupported) throw new ApplicationException("Dialogs aren't supported on the current runtime platform.");
 
-            webview = identifier1089.Create(__PlayerIO_UnityInterop.Get().gameObject);
+            webview = UWebView.Create(__PlayerIO_UnityInterop.Get().gameObject);
             string dialogAddress = "http://dialogs.example/dialog/" + dialog;
 
             var parameters = new Dictionary<string, string> {
-                { "communicationMethod", webview.identifier1091 },
+                { "communicationMethod", webview.CommunicationMethod },
                 { "communicationChannel", Guid.NewGuid().ToString().Replace("-", "") },
                 { "apiToken", apiToken },
                 { "host", "unity." + Application.platform.ToString().ToLower() },
@@ -89,9 +89,9 @@ namespace PlayerIOClient.Internal
             webview.Callback = (type, arguments) => {
                 switch (type)
                 {
-                    case identifier1089.identifier1093.PageLoaded:
+                    case UWebView.EventType.PageLoaded:
                         break;
-                    case identifier1089.identifier1093.MessageFromPage:
+                    case UWebView.EventType.MessageFromPage:
                         // The page message must carry "type" and "arguments". A missing key throws
                         // KeyNotFoundException.
                         var message = __PlayerIO__.DecodeStringDictionary(arguments);
