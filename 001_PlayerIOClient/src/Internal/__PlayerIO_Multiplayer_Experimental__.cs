@@ -58,7 +58,7 @@ namespace PlayerIOClient.Internal {
 				endpoints[0], getIPEndpoint, joinKey, joinData, successCallback,
 				delegate(SocketError error) {
 					if (debugChannel != null) debugChannel(string.Format("Error connecting to: {0}:{1} {2}", endpoints[0], endpoints[0].Port, error));
-					string address = endpoints[0].Address.ToString();
+					string address = endpoints[0].Address;
 					// On NetworkUnreachable, the host is resolved to all of its addresses and the
 					// method tries again. This happens only once per address, tracked in
 					// dnsExpanded, so a host that stays unreachable moves on to the next endpoint
@@ -91,7 +91,7 @@ namespace PlayerIOClient.Internal {
 				input.ForEach(ep => sb.AppendLine("  " + ep.Address + " " + ep.Port));
 				debugChannel(sb.ToString());
 			}
-			var newAddresses = dnsLookup(addressToExpandAndReplace.ToString());
+			var newAddresses = dnsLookup(addressToExpandAndReplace);
 							
 			var output = new List<endpoint>();
 			foreach (var ep in input) {
@@ -189,9 +189,8 @@ namespace PlayerIOClient.Internal {
 			// 8000,9000,80,443.
 			if (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork) {
 				// On carrier data, try endpoints on well-known ports last.
-				var input = endpoints;
 				var output = new List<endpoint>();
-				foreach (var ep in input) {
+				foreach (var ep in endpoints) {
 					if (ep.Port < 1024) {
 						output.Add(ep);
 					} else {

@@ -28,7 +28,7 @@ namespace Framework.Touch
             _sprite = _image.sprite;
 
             RectTransform transformObj = (RectTransform)transform;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(transform as RectTransform, sp, eventCamera, out Vector2 localPoint);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(transformObj, sp, eventCamera, out Vector2 localPoint);
             // Shifts the pivot-relative point to a bottom-left origin; with pivot 0.5 and width
             // 200, local x -100 becomes 0.
             Vector2 tempPoint = new Vector2(localPoint.x + (transformObj.pivot.x * transformObj.rect.width), localPoint.y + (transformObj.pivot.y * transformObj.rect.height));
@@ -39,9 +39,8 @@ namespace Framework.Touch
                 //获得像素点位置的透明度。
                 // The sprite may take only part of its texture, as in an atlas.
                 Rect textureRect = _sprite.textureRect;
-                bool isValid = _sprite.texture.GetPixelBilinear((textureRect.x + xProportion * textureRect.width) / _sprite.texture.width, (textureRect.y + yProportion * textureRect.height) / _sprite.texture.height).a > 0.3f;
                 //透明度小于0。3则不接收点击和滑动事件
-                return isValid;
+                return _sprite.texture.GetPixelBilinear((textureRect.x + xProportion * textureRect.width) / _sprite.texture.width, (textureRect.y + yProportion * textureRect.height) / _sprite.texture.height).a > 0.3f;
             }
             catch
             {
